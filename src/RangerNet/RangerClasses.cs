@@ -1,0 +1,8 @@
+using UnityEngine;
+namespace RangerNet
+{
+    public class RangerClasses
+    {
+
+    }
+}

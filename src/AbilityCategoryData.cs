@@ -24,5 +24,5 @@ public class AbilityCategoryData
     ///<Summary>
     ///触发场景
     ///</Summary>
-    public int TriggerScene { set; get; }
+    public TriggerScene TriggerScene { set; get; }
 }

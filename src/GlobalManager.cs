@@ -55,6 +55,7 @@ public class GlobalManager
     public static int selectLevel = 1;
     public static RangerNet.CustomRoomEvent CustomRoomEvent;
     public static int roomID = 0;
+    public static string serverHost = Resources.Load<TextAsset>("ServerHost").text.Trim();
     /// <summary>
     /// 多语言
     /// </summary>

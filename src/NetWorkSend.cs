@@ -46,7 +46,7 @@ public class NetWorkSend : MonoBehaviour
         ForwardProxy.Close();
         if (!ForwardProxy.Connected)
         {
-            ForwardProxy.Initialize("203.0.113.10", 30001);
+            ForwardProxy.Initialize(GlobalManager.serverHost, 30001);
             ForwardProxy.OnConnect = OnConnectedForward;
             ForwardProxy.Open();
             ForwardProxy.OnDisconnect = OnDisconnectForward;

@@ -2,6 +2,7 @@ using BelvoTix;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
+using RangerNet;
 
 /// <summary>
 /// 大逃杀游戏结束后，数据显示面板

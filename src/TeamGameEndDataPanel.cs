@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using BelvoTix;
 using UnityEngine;
 using UnityEngine.UI;
+using RangerNet;
 
 public class TeamGameEndDataPanel : MonoBehaviourBase
 {

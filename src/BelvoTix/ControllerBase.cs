@@ -51,7 +51,7 @@ namespace BelvoTix
 			this.character = obj;
 			Tank p = obj.GetComponent<Tank> ();
 			p.setData (td, rate);
-            Camera.main.GetComponent<Camera>().orthographicSize = td.ViewSize;
+            Camera.main.GetComponent<Camera>().orthographicSize = (float)td.ViewSize;
 			this.InitCameraFollow (obj.transform);
 			return p;
 		}
@@ -66,7 +66,7 @@ namespace BelvoTix
 			this.character = obj;
 			Tank p = obj.GetComponent<Tank> ();
 			p.setData (td, rate);
-            Camera.main.GetComponent<Camera>().orthographicSize = td.ViewSize;
+            Camera.main.GetComponent<Camera>().orthographicSize = (float)td.ViewSize;
             this.InitCameraFollow (obj.transform);
 			return p;
 		}

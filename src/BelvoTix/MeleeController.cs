@@ -70,7 +70,7 @@ namespace BelvoTix
             character = chara;
             Tank tank = chara.GetComponent<Tank>();
             tank.setData(tankData, rate);
-            Camera.main.GetComponent<Camera>().orthographicSize = tankData.ViewSize;
+            Camera.main.GetComponent<Camera>().orthographicSize = (float)tankData.ViewSize;
             InitCameraFollow(chara.transform);
             return tank;
         }

@@ -230,7 +230,7 @@ namespace BelvoTix
             var tank = go.GetComponent<Tank>();
             tank.setData(td, rate);
 
-            Camera.main.GetComponent<Camera>().orthographicSize = td.ViewSize;
+            Camera.main.GetComponent<Camera>().orthographicSize = (float)td.ViewSize;
             InitCameraFollow(go.transform);
 
             return tank;
@@ -507,7 +507,7 @@ namespace BelvoTix
             GlobalManager.AddStar(totalStar);
             GlobalManager.AddGold(totalGold);
             GlobalManager.AddAdShowCount();
-            GlobalManager.AddTotalPlay();
+            GlobalManager.AddTotalPlay(rank == 1);
             if (rank == 1)
             {
                 GlobalManager.AddMvpCount();

@@ -91,7 +91,7 @@ namespace BelvoTix
                     tank.Camp = RangerNetwork.player.Camp;
 
                     //设置相机远近
-                    Camera.main.GetComponent<Camera>().orthographicSize = tankData.ViewSize;
+                    Camera.main.GetComponent<Camera>().orthographicSize = (float)tankData.ViewSize;
 
                     //设置相机跟随
                     InitCameraFollow(go.transform);

@@ -36,7 +36,7 @@ namespace BelvoTix
             tank.setData(tankData, rate);
 
             //设置相机远近
-            Camera.main.GetComponent<Camera>().orthographicSize = tankData.ViewSize;
+            Camera.main.GetComponent<Camera>().orthographicSize = (float)tankData.ViewSize;
 
             //设置相机跟随
             InitCameraFollow(clone.transform);

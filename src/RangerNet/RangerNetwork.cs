@@ -22,7 +22,7 @@ namespace RangerNet
         public static string masterClientID;
 
         public static string userID;
-        public static string playerName;
+        public static string playerName { get { return GlobalManager.getUserData().Name; } }
         /// <summary>
         /// Read through OffLine, whose setter builds the offline room. Methods in this class test
         /// the field directly.

@@ -8,7 +8,7 @@ public class ApiManager
 {
 
     private static string key = "YOUR_API_SIGN_KEY";
-    private static string apiUrl = "http://203.0.113.10:9003/api/";
+    private static string apiUrl { get { return "http://" + GlobalManager.serverHost + ":9003/api/"; } }
 
     public ApiManager()
     {

@@ -122,7 +122,8 @@ public class GlobalManager
     }
 
     /// <summary>
-    /// Adds the equipped runes' bonuses to the given tank in place and returns the same object.
+    /// Adds the equipped runes' bonuses to a copy of the given tank and returns the copy, so the
+    /// cached table row keeps its base figures from one spawn to the next.
     /// Rune values are summed per category. Attack and Life are then added as whole numbers
     /// (truncated, so 2.5 adds 2), while AttackSpeed and MoveSpeed scale by one plus the sum; other
     /// categories are ignored. Example: MoveSpeed 10 with runes of 0.1 and 0.05 gives 10 * 1.15 =
@@ -134,6 +135,7 @@ public class GlobalManager
 
         // i no rune no buff!
         if (userData.Runes.Count == 0) return tank;
+        tank = LitJson.JsonMapper.ToObject<TankData>(LitJson.JsonMapper.ToJson(tank));
 
         // take tuple{ RuneCategory: RuneValue }
         var userRunes = GameData.getAllData<RuneData>();

@@ -124,7 +124,7 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
         else
         {
             List<GradeData> gradesData = GameData.getAllData<GradeData>();
-            GradeData thatLevel = gradesData.First(g => g.Level == nowLevel + 1);
+            GradeData thatLevel = gradesData.First(g => g.Level == nowLevel);
             int totalNum = thatLevel.Experience;
             int currentNum = userdata.Experience;
             float percent = (float)currentNum / (float)totalNum;

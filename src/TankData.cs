@@ -1,7 +1,7 @@
 /*
  * Defines the tank stat row loaded from bundled JSON and the save-file types that GameData reads
  * and writes with LitJson. A TankData row passes through GlobalManager.ApplyRuneBuff, which
- * changes Power, ShootSpeed, Life and MoveSpeed in place using the runes listed in UserData.Runes.
+ * changes Power, ShootSpeed, Life and MoveSpeed on a copy using the runes listed in UserData.Runes.
  * UserData is the whole profile: it is seeded from the bundled default, cached by
  * GlobalManager.getUserData and written back to UserData.json after each change. Rank, Wave and
  * ChickenCount are the figures recordData uploads, and AddLevelExperience advances Level and

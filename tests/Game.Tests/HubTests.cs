@@ -27,7 +27,7 @@ public class HubTests
         {
             // Into the Melee building, back from Loading: Main starts a second time.
             var t = run.Run(ToHub + "show\naxis 0 -1\nwait 2.5\naxis 0 0\ncall UI CancelButtonClick\nwait 1\ncall NetManager(Clone)[1] DisConnect");
-            foreach (var line in new[] { "txtName: \"Ace\"", "txtLevel: \"Lv3\"", "progressImage: size 180x32", "labRank: \"Sergeant\"", "iconRank: [rank_03]", "iconRankStar: [star-2]", "txtGold: \"250\"" })
+            foreach (var line in new[] { "txtName: \"Ace\"", "txtLevel: \"Lv3\"", "progressImage: size 225x32", "labRank: \"Sergeant\"", "iconRank: [rank_03]", "iconRankStar: [star-2]", "txtGold: \"250\"" })
             {
                 Assert.Contains(line, t);
             }

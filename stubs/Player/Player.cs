@@ -306,6 +306,10 @@ The game stands still between commands; after each command but wait and show one
         {
             parts.Add("[" + image.sprite.name + "]");
         }
+        if (image != null && image.fillAmount < 1)
+        {
+            parts.Add(string.Format(CultureInfo.InvariantCulture, "fill {0:0.##}", image.fillAmount));
+        }
         if (image != null && (rect.sizeDelta.x != 0 || rect.sizeDelta.y != 0))
         {
             parts.Add(string.Format(CultureInfo.InvariantCulture, "size {0:0.##}x{1:0.##}", rect.sizeDelta.x, rect.sizeDelta.y));

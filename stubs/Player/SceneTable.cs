@@ -10,7 +10,8 @@
  * Values: numbers, true/false, enum and layer names, text, (x, y[, z[, w]]) for vectors, colours and
  * rotations (Euler angles), [a, b] for arrays and lists, null; for an object or component: a path from
  * the object (Child/Grandchild, ., ..) or from a root (/Root/Child), Name[1] for the second of a name,
- * or @Prefab; for sprites, clips and other assets: a Resources path.
+ * or @Prefab, and Path:Type for that component of the object; for sprites, clips and other assets: a
+ * Resources path.
  * Example: "  btnFlag : Button, Image" under "UI : Canvas, SplashUIController".
  * An object or component field left empty takes the object below of the field's name, or else a new
  * child of that name carrying the field's type (a new Button with a child "Text", a Toggle with a
@@ -349,6 +350,11 @@ public static class SceneTable
         }
         if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
         {
+            if (s.Contains(":"))
+            {
+                type = s_Types[s.Substring(s.IndexOf(':') + 1)];
+                s = s.Remove(s.IndexOf(':'));
+            }
             var go = s.StartsWith("@") ? Prefab(s.Substring(1)) : Find(s, at, b);
             if (go == null)
             {

@@ -87,6 +87,10 @@ namespace UnityEngine
 
         public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
         {
+            if (collider1 == null || collider2 == null)
+            {
+                return;
+            }
             if (ignore)
             {
                 s_Ignored.Add(new Pair(collider1, collider2));

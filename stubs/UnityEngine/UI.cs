@@ -33,7 +33,7 @@ namespace UnityEngine.UI
         public virtual string text
         {
             get { return m_Text; }
-            set { m_Text = value; }
+            set { m_Text = value ?? ""; }
         }
     }
 

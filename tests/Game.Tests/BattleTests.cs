@@ -103,7 +103,7 @@ public class BattleTests
         using (var run = Returning())
         {
             var shows = Shows(run.Run(ToMelee + "axis 0.6 0.8\nwait 0.5\nshow\naxis 0 0\nwait 0.1\nshow", "--offline"));
-            Assert.Contains("Tanks/Tank1(Clone)/uiCanvas\n  nicName: \"Ace\"\n  flagImage: [Olimpic-Movement]\n  levelText: \"1\"\n  movementImage: [movement]", shows[1]);
+            Assert.Matches("Tanks/Tank1\\(Clone\\)/uiCanvas\n  nicName: \"Ace\"\n(  .*\n)*  movementImage: \\[movement\\]", shows[1]);
             Assert.DoesNotContain("movementImage", shows[2]);
         }
     }

@@ -14,17 +14,9 @@ public class BattleTests
 {
     const string ToMelee = "call UI ProgressToNextScene\nwait 2\ncall UI StartMelee\nwait 4\n";
 
-    static bool s_Loaded;
-
     static PlayerRun Returning(int rank = 0)
     {
-        var run = new PlayerRun();
-        var save = run.Save;
-        save.MainGuided = 1;
-        save.Rank = rank;
-        run.Save = save;
-        File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.txt"), "PlayerName Ace");
-        return run;
+        return PlayerRun.Returning(save => save.Rank = rank);
     }
 
     static string[] Shows(string transcript)
@@ -35,22 +27,11 @@ public class BattleTests
     // The scene a second after it starts, with its five AI tanks standing still.
     static MeleeController Melee(int rank = 0, params int[] runes)
     {
-        Runtime.Reset();
-        if (!s_Loaded)
+        InProcess.Load("Melee", ModeCategory.Melee, save =>
         {
-            SceneTable.Load(Path.GetDirectoryName(new System.Uri(typeof(SceneTable).Assembly.CodeBase).LocalPath));
-            s_Loaded = true;
-        }
-        GlobalManager.language = Language.English;
-        GlobalManager.userData = GameData.getResourcesData<UserData>();
-        GlobalManager.userData.Name = "Ace";
-        GlobalManager.userData.Rank = rank;
-        GlobalManager.userData.Runes = runes.Select((id, i) => new UserRune { Index = i, RuneID = id }).ToList();
-        GlobalManager.modeCategory = ModeCategory.Melee;
-        RangerNetwork.userID = "me";
-        RangerNetwork.OffLine = true;
-        SceneManager.LoadScene("Melee");
-        Runtime.Run(1.1f);
+            save.Rank = rank;
+            save.Runes = runes.Select((id, i) => new UserRune { Index = i, RuneID = id }).ToList();
+        });
         var cb = GameObject.Find("Controller").GetComponent<MeleeController>();
         cb.enemys.ForEach(e => e.enabled = false);
         Object.Instantiate(Resources.Load<GameObject>("Sound"));

@@ -8,16 +8,13 @@ public class HubTests
 
     static PlayerRun Returning(int rank = 0)
     {
-        var run = new PlayerRun();
-        var save = run.Save;
-        save.MainGuided = 1;
-        save.Level = 3;
-        save.Experience = 15;
-        save.Rank = rank;
-        save.Gold = 250;
-        run.Save = save;
-        File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.txt"), "PlayerName Ace");
-        return run;
+        return PlayerRun.Returning(save =>
+        {
+            save.Level = 3;
+            save.Experience = 15;
+            save.Rank = rank;
+            save.Gold = 250;
+        });
     }
 
     [Fact]

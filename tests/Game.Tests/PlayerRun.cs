@@ -23,6 +23,21 @@ public sealed class PlayerRun : IDisposable
         Directory.CreateDirectory(Data);
     }
 
+    /// <summary>A player who has played before: past the training, named Ace in PlayerPrefs.</summary>
+    public static PlayerRun Returning(Action<UserData> change = null)
+    {
+        var run = new PlayerRun();
+        var save = run.Save;
+        save.MainGuided = 1;
+        if (change != null)
+        {
+            change(save);
+        }
+        run.Save = save;
+        File.WriteAllText(Path.Combine(run.Data, "PlayerPrefs.txt"), "PlayerName Ace");
+        return run;
+    }
+
     string SaveFile
     {
         get { return Path.Combine(Data, "UserData.json"); }

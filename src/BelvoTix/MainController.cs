@@ -12,6 +12,7 @@ namespace BelvoTix
         void Start()
         {
             GlobalManager.modeCategory = ModeCategory.None;
+            RangerNetwork.OffLine = false;
             SpawPlayer();
         }
 

@@ -131,6 +131,10 @@ namespace BriroTix
                 {
                     GlobalManager.loadScene("Team");
                 }
+                if (GlobalManager.modeCategory == ModeCategory.Royale)
+                {
+                    GlobalManager.loadScene("Royale");
+                }
 
             }
         }

@@ -88,6 +88,8 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
         else
             btnVer.gameObject.SetActive(true);
         btnGoldAds.gameObject.SetActive(false);
+        InvokeRepeating("ADHandle", 0, 1);
+        InvokeRepeating("AdsTimeDown", 1, 1);
 
         AnimSystem.UguiMove(trainButton, new Vector3(1207, 233, 0), new Vector3(634, 233, 0), 0.5f, 0);
         AnimSystem.UguiMove(teamButton, new Vector3(1207, 2, 0), new Vector3(634, 2, 0), 0.5f, 0.2f);

@@ -87,7 +87,7 @@ namespace BelvoTix
 
             decorationDatas = GameData.getAllData<DecorationData>();
             ToggleGroup tg = contentPanel.GetComponent<ToggleGroup>();
-            contentPanel.GetComponentInChildren<DecorationItem>().onItemSelected += onItemSelected;
+            contentPanel.GetComponentsInChildren<DecorationItem>(true)[0].onItemSelected += onItemSelected;
             foreach (DecorationData dd in decorationDatas)
             {
                 GameObject item = Instantiate(itemPrefab, Vector3.zero, Quaternion.identity);

@@ -7,12 +7,11 @@ namespace BelvoTix
 {
     /// <summary>
     /// Shows a tip like MonoBehaviourBase.ShowTips. Calls from worker threads are queued and shown
-    /// by the host object on the main thread; the host is made by the first main-thread call.
+    /// on the main thread by the TipsManager object of the scene.
     /// </summary>
     public class TipsManager : MonoBehaviour
     {
         private static readonly Queue<Action> pending = new Queue<Action>();
-        private static TipsManager host;
 
         public static void Show(string text, Action callback = null)
         {
@@ -24,20 +23,15 @@ namespace BelvoTix
                     callback();
                 }
             };
-            if (Thread.CurrentThread.IsThreadPoolThread)
+            if (!Thread.CurrentThread.IsThreadPoolThread)
             {
-                lock (pending)
-                {
-                    pending.Enqueue(show);
-                }
+                show();
                 return;
             }
-            if (host == null)
+            lock (pending)
             {
-                host = new GameObject("TipsManager").AddComponent<TipsManager>();
-                DontDestroyOnLoad(host.gameObject);
+                pending.Enqueue(show);
             }
-            show();
         }
 
         void Update()

@@ -107,7 +107,7 @@ The game stands still between commands; after each command but wait and show one
             switch (word(0))
             {
                 case "call":
-                    Call(Visible(word(1)), word(2), word(3));
+                    Call(Existing(word(1)), word(2), word(3));
                     break;
                 case "click":
                     var button = Control<Button>(word(1));
@@ -178,12 +178,24 @@ The game stands still between commands; after each command but wait and show one
         return f;
     }
 
-    static GameObject Visible(string path)
+    // A button may call a method on a hidden object, so call takes any object; the controls it acts
+    // on directly must be visible.
+    static GameObject Existing(string path)
     {
         var go = path == null ? null : SceneTable.Find(path);
-        if (go == null || !go.activeInHierarchy)
+        if (go == null)
         {
-            throw new CommandError(go == null ? "no object " + path : path + " is not visible");
+            throw new CommandError("no object " + path);
+        }
+        return go;
+    }
+
+    static GameObject Visible(string path)
+    {
+        var go = Existing(path);
+        if (!go.activeInHierarchy)
+        {
+            throw new CommandError(path + " is not visible");
         }
         return go;
     }

@@ -539,10 +539,10 @@ public class ServerProxyManager : MonoBehaviour
                 stream.Seek(8, SeekOrigin.Begin);
                 writer.Write(mPingID);
 
+                mPingRecord[mPingID] = ticks;
                 mUdpSocket.Send(data, 0, 10 + 2, System.Net.Sockets.SocketFlags.None);
 
                 mPingSendTime = ticks;
-                mPingRecord[mPingID] = ticks;
             }
         }
     }

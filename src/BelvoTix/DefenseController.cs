@@ -32,6 +32,7 @@ namespace BelvoTix
         // Use this for initialization
         void Start()
         {
+            flags = Resources.LoadAll<Sprite>("Graphics/Flags");
             Tank t = SpawPlayer(1f);
             t.onKill += (count) =>
             {

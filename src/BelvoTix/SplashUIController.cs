@@ -155,6 +155,7 @@ namespace BelvoTix
                 {
                     userData.Name = inputField.text.Trim();
                     GlobalManager.saveUserData(userData);
+                    PlayerPrefs.SetString(GlobalManager.playerNamePrefKey, userData.Name);
                 }
 
                 if (userData.MainGuided == 0)

@@ -234,7 +234,6 @@ namespace BelvoTix
                     this.Invoke("DelayShowGameOver", 1f);
                     gameState = GameState.End;
 
-                    GlobalManager.AddTotalPlay(false);
                     break;
             }
         }
@@ -353,7 +352,7 @@ namespace BelvoTix
                         GlobalManager.AddStar(star);
                         GlobalManager.AddGold(gold);
                         GlobalManager.AddAdShowCount();
-                        GlobalManager.AddTotalPlay(true);
+                        GlobalManager.AddTotalPlay(result == PlayerGameResult.Vitory);
                         if (playerTopItem.Sort == 1)
                         {
                             GlobalManager.AddMvpCount();

@@ -12,6 +12,7 @@ namespace BelvoTix
         public List<GameObject> points = new List<GameObject>();
         void Start()
         {
+            flags = Resources.LoadAll<Sprite>("Graphics/Flags");
             //玩家方
             this.SpawPlayer(1f);
 

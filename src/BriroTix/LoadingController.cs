@@ -73,6 +73,12 @@ namespace BriroTix
                     RangerNetwork.OffLine = true;
                     GlobalManager.loadScene("Training");
                     break;
+                case ModeCategory.OffLine:
+                    ShowLoading();
+                    RangerNetwork.OffLine = true;
+                    GlobalManager.modeCategory = ModeCategory.Melee;
+                    GlobalManager.loadScene(GlobalManager.loadingSceneName);
+                    break;
                 case ModeCategory.Custom:
                     ShowLoading();
                     isCustomRoom = true;

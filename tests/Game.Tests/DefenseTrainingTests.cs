@@ -205,8 +205,9 @@ public class DefenseTrainingTests
     {
         using (var run = PlayerRun.Returning(save => save.IsTraining = 1))
         {
-            var t = run.Run("call UI ProgressToNextScene\nwait 2\naxis 1 0\nwait 2.5", "--offline");
-            Assert.Contains("-- scene Loading", t);
+            var t = run.Run("call UI ProgressToNextScene\nwait 2\naxis 1 0\nwait 2.5\naxis 0 0\nwait 3\nshow");
+            Assert.Contains("-- scene Loading\n-- scene Melee", t);
+            Assert.Contains("txtLastTime", t);
             Assert.DoesNotContain("Finish the training first.", t);
         }
     }

@@ -544,6 +544,7 @@ public class ServerProxyManager : MonoBehaviour
 
                 mPingSendTime = ticks;
             }
+            Thread.Sleep(1);
         }
     }
 

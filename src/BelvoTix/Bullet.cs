@@ -40,7 +40,15 @@ namespace BelvoTix
                 return;
             }
             isExplode = true;
-            Destroy(gameObject);
+            //联网的炸弹也要从视图表中移除
+            if (GetComponent<RangerView>() != null)
+            {
+                RangerNetwork.DestoryLocal(gameObject);
+            }
+            else
+            {
+                Destroy(gameObject);
+            }
             Destroy(Instantiate(explosionPrefabs, transform.position, Quaternion.identity), 2f);
             //伤害只由发射者所在的客户端结算，再由TakeDamage同步
             if (parentObj == null || !parentObj.GetComponent<RangerView>().isMine)

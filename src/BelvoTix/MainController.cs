@@ -27,6 +27,7 @@ namespace BelvoTix
             TankData tankData = GameData.getSingleData<TankData>(userHero.ID);
             var pre = Resources.Load<GameObject>(tankData.Prefabs);
             var obj = GameObject.Instantiate(pre);
+            obj.GetComponent<RangerTransformView>().enabled = false;
             character = obj;
             Tank tank = character.GetComponent<Tank>();
             tank.setData(tankData, 1f);

@@ -29,7 +29,7 @@ namespace BelvoTix
                 }
                 m_CurrentHealth = value;
 
-                if (isPlayer && uiFillImage)
+                if (isPlayer && uiFillImage && GetComponent<RangerNet.RangerView>().isMine)
                 {
                     uiFillImage.fillAmount = m_CurrentHealth / m_StartingHealth;
                 }

@@ -10,7 +10,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using BelvoTix;
 using CnControls;
+using RangerNet;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -18,11 +20,12 @@ using UnityEngine.UI;
 
 public static class Player
 {
-    const string Usage = @"usage: mono Player.exe [--data <folder>] [--offline] [--server <host>] [--script <file>]
+    const string Usage = @"usage: mono Player.exe [--data <folder>] [--offline] [--server <host>] [--script <file>] [--load <seconds>]
   --data     the phone's persistentDataPath: save file, PlayerPrefs.txt, device-id.txt
   --offline  no internet (internetReachability NotReachable)
   --server   the game's server host (default: src/Resources/ServerHost.txt)
   --script   read the commands from a file instead of stdin
+  --load     a scene load takes that long in wall-clock time, as on a phone (for players run live)
 Commands, one a line. A path is names from a root separated by '/' (Name[1]: the second of that
 name; quote a path with spaces); call, click, toggle and type need the object active.
   call <path> <Method> [arg]    what a button, toggle or event trigger bound to that method does
@@ -35,13 +38,16 @@ name; quote a path with spaces); call, click, toggle and type need the object ac
   pause on|off                  send OnApplicationPause
   wait <seconds>                run the game for that long
   show                          print the active objects under every canvas
+  world                         print the room, its players and the networked objects and shells: owner/view id,
+                                category, position, a tank's turn, life, counts, camp and colour
   quit
-The game stands still between commands; after each command but wait and show one frame runs.";
+The game stands still between commands; after each command but wait, show and world one frame runs.";
 
     public static int Main(string[] args)
     {
         Console.OutputEncoding = new UTF8Encoding(false);
         TextReader input = Console.In;
+        int load = 0;
         for (int i = 0; i < args.Length; i++)
         {
             var value = i + 1 < args.Length ? args[i + 1] : null;
@@ -62,12 +68,22 @@ The game stands still between commands; after each command but wait and show one
                     input = new StreamReader(value, Encoding.UTF8);
                     i++;
                     break;
+                case "--load" when value != null:
+                    load = (int)(Number(value) * 1000);
+                    i++;
+                    break;
                 default:
                     Console.WriteLine(Usage);
                     return 2;
             }
         }
         SceneTable.Load(Path.GetDirectoryName(typeof(Player).Assembly.Location));
+        var build = Runtime.sceneBuilder;
+        Runtime.sceneBuilder = name =>
+        {
+            System.Threading.Thread.Sleep(load);
+            build(name);
+        };
         // As the Unity player: the first scene is built at the end of a frame and starts in the next one.
         SceneManager.LoadScene("Splash");
         Runtime.Frame();
@@ -150,6 +166,9 @@ The game stands still between commands; after each command but wait and show one
                         Canvases(root.transform);
                     }
                     return;
+                case "world":
+                    World();
+                    return;
                 default:
                     throw new CommandError("no command " + word(0) + "\n" + Usage);
             }
@@ -166,6 +185,29 @@ The game stands still between commands; after each command but wait and show one
             Console.WriteLine(game);
         }
         Runtime.Frame();
+    }
+
+    static void World()
+    {
+        var room = RangerNetwork.room;
+        if (room != null)
+        {
+            Console.WriteLine("room " + room.ID + " master " + RangerNetwork.masterClientID + Properties(room.CustomProperties));
+            room.playerList.ForEach(p => Console.WriteLine("player " + p.ID + " " + p.NickName + " " + p.Camp + Properties(p.CustomProperties)));
+        }
+        foreach (var go in Runtime.Roots().Where(g => g.GetComponent<RangerView>() != null || g.GetComponent<Bullet>() != null))
+        {
+            var view = go.GetComponent<RangerView>();
+            var u = go.GetComponent<Tank>();
+            Console.WriteLine(go.name + (view == null ? "" : " " + view.UserID + "/" + view.ID + " " + view.ViewCategory) + " " + go.transform.position + (u == null ? "" :
+                string.Format(" turn {0:0} life {1} kills {2} deaths {3} score {4} {5} {6}{7}", go.transform.rotation.eulerAngles.y, u.Life, u.KillCount, u.DeadCount,
+                u.TotalScore, u.Camp, u.bodyMat.GetComponent<Renderer>().material.color, go.activeSelf ? "" : " hidden")));
+        }
+    }
+
+    static string Properties(System.Collections.Hashtable table)
+    {
+        return string.Concat(table.Keys.Cast<string>().OrderBy(k => k).Select(k => " " + k + "=" + table[k]));
     }
 
     static float Number(string s)

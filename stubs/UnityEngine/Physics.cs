@@ -107,14 +107,18 @@ namespace UnityEngine
                 && Vector3.Distance(position, c.transform.position) <= radius + c.radius).ToArray();
         }
 
+        // Only objects with a collider are checked for being active: most objects have none.
         static List<Collider> Colliders()
         {
             var list = new List<Collider>();
             foreach (var go in Runtime.s_Live)
             {
-                if (!go.m_Destroyed && go.activeInHierarchy)
+                foreach (var c in go.m_Components)
                 {
-                    list.AddRange(go.m_Components.OfType<Collider>().Where(c => c.enabled));
+                    if (c is Collider collider && collider.enabled && !go.m_Destroyed && go.activeInHierarchy)
+                    {
+                        list.Add(collider);
+                    }
                 }
             }
             return list;

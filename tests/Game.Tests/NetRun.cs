@@ -50,6 +50,7 @@ public sealed class Serving : IDisposable
 /// <summary>
 /// A player process on a PlayerRun's data folder that runs on in about real time, as a phone does, while
 /// the test gives it commands: the jobs that wait on the server or on another player wait for the screen.
+/// A scene takes 0.2 s to load, as on a phone, so a player entering a match hears the other's spawns there.
 /// </summary>
 public sealed class Live : IDisposable
 {
@@ -63,7 +64,7 @@ public sealed class Live : IDisposable
     public Live(PlayerRun run, string host, string start = "")
     {
         var player = new Uri(typeof(SceneTable).Assembly.CodeBase).LocalPath;
-        process = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\" --data \"" + run.Data + "\" --server " + host)
+        process = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\" --data \"" + run.Data + "\" --load 0.2 --server " + host)
         {
             UseShellExecute = false,
             RedirectStandardInput = true,
@@ -105,6 +106,12 @@ public sealed class Live : IDisposable
             process.StandardInput.WriteLine(commands);
             process.StandardInput.Flush();
         }
+    }
+
+    /// <summary>Stops or resumes the player's process, as a phone that stalls for a while.</summary>
+    public void Stall(bool stop)
+    {
+        Process.Start("kill", (stop ? "-STOP " : "-CONT ") + process.Id).WaitForExit();
     }
 
     /// <summary>Shows the screen until the output after the last match holds text; returns the output up to it.</summary>

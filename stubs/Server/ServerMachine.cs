@@ -1,7 +1,7 @@
 /*
  * Stand-in for the game's server machine: one program running the game server (GameServer) and the
- * web API (WebApi). Options: --host (127.0.0.1), --port (30001, TCP and UDP), --api-port (9003).
- * Tests can run it in-process with Start and Stop.
+ * web API (WebApi) on the ports the game calls. Option: --host (127.0.0.1). Tests can run it
+ * in-process with Start and Stop.
  */
 using System;
 using System.Net;
@@ -10,15 +10,13 @@ using System.Threading;
 public class ServerMachine
 {
     public string Host = "127.0.0.1";
-    public int Port = 30001;
-    public int ApiPort = 9003;
     private readonly GameServer game = new GameServer();
     private readonly WebApi api = new WebApi();
 
     public void Start()
     {
-        game.Start(IPAddress.Parse(Host), Port);
-        api.Start(Host, ApiPort);
+        game.Start(IPAddress.Parse(Host), 30001);
+        api.Start(Host, 9003);
     }
 
     public void Stop()
@@ -37,18 +35,12 @@ public class ServerMachine
                 case "--host":
                     server.Host = args[i + 1];
                     break;
-                case "--port":
-                    server.Port = int.Parse(args[i + 1]);
-                    break;
-                case "--api-port":
-                    server.ApiPort = int.Parse(args[i + 1]);
-                    break;
                 default:
                     throw new ArgumentException("unknown option " + args[i]);
             }
         }
         server.Start();
-        Console.WriteLine("Server listening on {0}:{1} (TCP and UDP), web API http://{0}:{2}/api/", server.Host, server.Port, server.ApiPort);
+        Console.WriteLine("Server listening on {0}:30001 (TCP and UDP), web API http://{0}:9003/api/", server.Host);
         Thread.Sleep(Timeout.Infinite);
     }
 }

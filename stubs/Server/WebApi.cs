@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LitJson;
@@ -118,7 +117,7 @@ public class WebApi
         Func<string, string> text = name => form.ContainsKey(name) ? form[name] : string.Empty;
         Func<string, int> number = name => int.Parse(text(name));
         string signed = string.Concat(signedFields[path].Select(name => name + "=" + text(name))) + "Key=" + Key;
-        if (text("Sign") != Md5(signed))
+        if (text("Sign") != EncryptUtils.MD5Encrypt(signed))
         {
             return Error("02", "sign check failed");
         }
@@ -214,14 +213,6 @@ public class WebApi
             ranked[i].Rank = i + 1;
         }
         return ranked;
-    }
-
-    private static string Md5(string text)
-    {
-        using (MD5 md5 = MD5.Create())
-        {
-            return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
-        }
     }
 
     private static string Ok(params object[] fields)

@@ -364,7 +364,7 @@ public static class SceneTable
         }
         if (typeof(Object).IsAssignableFrom(type))
         {
-            return typeof(Resources).GetMethods().First(m => m.Name == "Load" && m.IsGenericMethod).MakeGenericMethod(type).Invoke(null, new object[] { s });
+            return Resources.Load(s, type);
         }
         if (s.StartsWith("("))
         {

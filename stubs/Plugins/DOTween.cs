@@ -6,13 +6,15 @@ namespace DG.Tweening
 {
     public delegate void TweenCallback();
 
-    public class Tween
+    public class Tweener
     {
         internal TweenCallback m_OnComplete;
-    }
 
-    public class Tweener : Tween
-    {
+        public Tweener OnComplete(TweenCallback action)
+        {
+            m_OnComplete = action;
+            return this;
+        }
     }
 
     public static class ShortcutExtensions
@@ -27,15 +29,6 @@ namespace DG.Tweening
                     t.m_OnComplete();
                 }
             });
-            return t;
-        }
-    }
-
-    public static class TweenSettingsExtensions
-    {
-        public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
-        {
-            t.m_OnComplete = action;
             return t;
         }
     }

@@ -1,4 +1,5 @@
-// Stand-in for the parts of the Tanks sample project the game uses, written from the game's callers.
+// Stand-in for the parts of the Tanks sample project the game uses, written from the game's callers; also the empty
+// namespaces the scripts only name in using-directives (SimpleLib, Utils.UtilsTools, Common).
 using System;
 using UnityEngine;
 

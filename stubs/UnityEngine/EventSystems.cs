@@ -8,17 +8,7 @@ namespace UnityEngine.EventSystems
     // The pointer is never over a UI object: nothing is drawn to point at.
     public class EventSystem : UIBehaviour
     {
-        static EventSystem s_Current, s_Detached;
-
-        public static EventSystem current
-        {
-            get { return s_Current ? s_Current : s_Detached ?? (s_Detached = new EventSystem()); }
-        }
-
-        void Awake()
-        {
-            s_Current = this;
-        }
+        public static EventSystem current { get; } = new EventSystem();
 
         public bool IsPointerOverGameObject()
         {

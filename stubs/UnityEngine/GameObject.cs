@@ -11,10 +11,6 @@ namespace UnityEngine
         internal bool m_Active = true, m_Live, m_DontDestroy;
         string m_Tag = "Untagged";
 
-        public GameObject(string name) : this(name, new Type[0])
-        {
-        }
-
         public GameObject(string name, params Type[] components) : this(name, true, Array.IndexOf(components, typeof(RectTransform)) >= 0 ? typeof(RectTransform) : typeof(Transform))
         {
             foreach (var type in components)
@@ -113,12 +109,9 @@ namespace UnityEngine
             var c = Attach(componentType);
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var t in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                if (GetComponent(rc.m_Type) == null)
                 {
-                    if (t != null && GetComponent(t) == null)
-                    {
-                        AddComponent(t);
-                    }
+                    AddComponent(rc.m_Type);
                 }
             }
             var mb = c as MonoBehaviour;
@@ -131,14 +124,7 @@ namespace UnityEngine
 
         public T GetComponent<T>()
         {
-            foreach (var c in m_Components)
-            {
-                if (c is T)
-                {
-                    return (T)(object)c;
-                }
-            }
-            return default(T);
+            return (T)(object)GetComponent(typeof(T));
         }
 
         public Component GetComponent(Type type)
@@ -217,11 +203,10 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            bool rooted = name.StartsWith("/");
-            var parts = name.TrimStart('/').Split('/');
+            var parts = name.Split('/');
             foreach (var go in Runtime.s_Live)
             {
-                if (go.name != parts[0] || go.m_Destroyed || !go.activeInHierarchy || (rooted && go.transform.m_Parent != null))
+                if (go.name != parts[0] || go.m_Destroyed || !go.activeInHierarchy)
                 {
                     continue;
                 }

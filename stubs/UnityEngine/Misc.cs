@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine services (Time, Resources, Application, PlayerPrefs, Input, Debug, scenes,
-// loading, audio, the Android bridge, enums and attributes), written from the game's callers.
+// loading, audio, the Android bridge, enums and attributes), written from the game's callers; also the empty
+// namespaces UnityEngine.AI and UnityEngine.Networking, which the scripts only name in using-directives.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,7 +37,7 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        static Object Load(string path, Type type)
+        public static Object Load(string path, Type type)
         {
             if (type == typeof(TextAsset))
             {
@@ -166,7 +167,6 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public struct Touch
@@ -318,11 +318,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        internal Type m_Type;
 
         public RequireComponent(Type requiredComponent)
         {
-            m_Type0 = requiredComponent;
+            m_Type = requiredComponent;
         }
     }
 
@@ -335,7 +335,7 @@ namespace UnityEngine
 
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
-    public enum Space { World, Self }
+    public enum Space { Self = 1 }
 
     [Flags]
     public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
@@ -370,17 +370,9 @@ namespace UnityEngine.Audio
 {
     public class AudioMixer : Object
     {
-        readonly Dictionary<string, float> m_Values = new Dictionary<string, float>();
-
         public bool SetFloat(string name, float value)
         {
-            m_Values[name] = value;
             return true;
-        }
-
-        public bool GetFloat(string name, out float value)
-        {
-            return m_Values.TryGetValue(name, out value);
         }
     }
 }

@@ -34,7 +34,6 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
         public float drag { get; set; }
 
         public void Sleep()
@@ -141,7 +140,7 @@ namespace UnityEngine
             foreach (var go in Runtime.s_Live.ToArray())
             {
                 var rb = go.GetComponent<Rigidbody>();
-                if (rb != null && !rb.isKinematic && !go.m_Destroyed && go.activeInHierarchy)
+                if (rb != null && !go.m_Destroyed && go.activeInHierarchy)
                 {
                     var v = rb.useGravity ? rb.velocity + gravity * dt : rb.velocity;
                     rb.velocity = v * Math.Max(0f, 1f - rb.drag * dt);

@@ -80,11 +80,6 @@ namespace UnityEngine
         {
             m_Positions[index] = position;
         }
-
-        public Vector3 GetPosition(int index)
-        {
-            return m_Positions[index];
-        }
     }
 
     public class ParticleSystem : Component
@@ -117,18 +112,14 @@ namespace UnityEngine
     {
     }
 
-    public class Texture : Object
-    {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-    }
-
     public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         Color[] m_Pixels;
 
+        public int width { get; private set; }
+        public int height { get; private set; }
         public TextureFormat format { get; private set; }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)

@@ -39,7 +39,6 @@ namespace UnityEngine
         class Invocation
         {
             public Object owner;
-            public MethodInfo method;
             public Action action;
             public double time;
             public float repeat;
@@ -344,7 +343,7 @@ namespace UnityEngine
                 Debug.LogWarning("Trying to Invoke method: " + mb.GetType().Name + "." + name + " couldn't be called.");
                 return;
             }
-            s_Invokes.Add(new Invocation { owner = mb, method = m, time = s_Time + time, repeat = repeat });
+            s_Invokes.Add(new Invocation { owner = mb, action = () => Call(mb, m, null), time = s_Time + time, repeat = repeat });
         }
 
         // Runs an action of a package stand-in after a delay, unless its owner is gone by then.
@@ -369,20 +368,13 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (inv.action != null)
+                try
                 {
-                    try
-                    {
-                        inv.action();
-                    }
-                    catch (Exception e)
-                    {
-                        LogException(e);
-                    }
+                    inv.action();
                 }
-                else
+                catch (Exception e)
                 {
-                    Call((MonoBehaviour)inv.owner, inv.method, null);
+                    LogException(e);
                 }
             }
             s_Invokes.RemoveAll(i => (object)i.owner != null && i.owner.m_Destroyed);

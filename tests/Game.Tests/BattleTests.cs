@@ -1,29 +1,15 @@
-using System.IO;
 using System.Linq;
 using BelvoTix;
 using RangerNet;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static InProcess;
 
 // Issue 8: the battle core of an offline Melee match. What the screen shows runs through the player;
 // what needs the world (where a shell lands, life, experience) runs in-process on the Melee scene of
 // the player's table.
 public class BattleTests
 {
-    const string ToMelee = "call UI ProgressToNextScene\nwait 2\ncall UI StartMelee\nwait 4\n";
-
-    static PlayerRun Returning(int rank = 0)
-    {
-        return PlayerRun.Returning(save => save.Rank = rank);
-    }
-
-    static string[] Shows(string transcript)
-    {
-        return transcript.Split(new[] { "> show" }, System.StringSplitOptions.None);
-    }
-
     // The scene a second after it starts, with its five AI tanks standing still.
     static MeleeController Melee(int rank = 0, params int[] runes)
     {
@@ -41,24 +27,6 @@ public class BattleTests
     static Tank PlayerTank(MeleeController cb)
     {
         return cb.character.GetComponent<Tank>();
-    }
-
-    static void Pointer(string kind, float y)
-    {
-        var data = new PointerEventData(EventSystem.current) { position = new Vector2(0, y) };
-        var fire = GameObject.Find("UI/FirePanel").GetComponent<EventTriggerListener>();
-        if (kind == "down")
-        {
-            fire.OnPointerDown(data);
-        }
-        else if (kind == "up")
-        {
-            fire.OnPointerUp(data);
-        }
-        else
-        {
-            fire.OnDrag(data);
-        }
     }
 
     // Aims as the fire button does, with the enemy standing where the target mark shows, then fires.
@@ -81,9 +49,9 @@ public class BattleTests
     [Fact]
     public void JoystickShowsTheMovementImage()
     {
-        using (var run = Returning())
+        using (var run = PlayerRun.Returning())
         {
-            var shows = Shows(run.Run(ToMelee + "axis 0.6 0.8\nwait 0.5\nshow\naxis 0 0\nwait 0.1\nshow", "--offline"));
+            var shows = run.Shows(PlayerRun.ToMelee + "axis 0.6 0.8\nwait 0.5\nshow\naxis 0 0\nwait 0.1\nshow", "--offline");
             Assert.Matches("Tanks/Tank1\\(Clone\\)/uiCanvas\n  nicName: \"Ace\"\n(  .*\n)*  movementImage: \\[movement\\]", shows[1]);
             Assert.DoesNotContain("movementImage", shows[2]);
         }
@@ -113,11 +81,11 @@ public class BattleTests
     [Fact]
     public void FireButtonAimsThenFiresOncePerCooldown()
     {
-        using (var run = Returning())
+        using (var run = PlayerRun.Returning())
         {
-            var shows = Shows(run.Run(ToMelee + "pointer down UI/FirePanel 0 0\nshow\npointer drag UI/FirePanel 0 200\nshow\n" +
+            var shows = run.Shows(PlayerRun.ToMelee + "pointer down UI/FirePanel 0 0\nshow\npointer drag UI/FirePanel 0 200\nshow\n" +
                 "pointer up UI/FirePanel 0 200\npointer down UI/FirePanel 0 0\nshow\npointer up UI/FirePanel 0 0\nwait 1.5\n" +
-                "pointer down UI/FirePanel 0 0\nshow", "--offline"));
+                "pointer down UI/FirePanel 0 0\nshow", "--offline");
             Assert.Contains("slider: slider 10", shows[1]);
             Assert.DoesNotContain("TargetMark", shows[1]);
             Assert.Contains("slider: slider 28.92", shows[2]);
@@ -190,9 +158,9 @@ public class BattleTests
     [Fact]
     public void AiEnemiesFillTheRoomAndKillThePlayer()
     {
-        using (var run = Returning(36))
+        using (var run = PlayerRun.Returning(save => save.Rank = 36))
         {
-            var shows = Shows(run.Run(ToMelee + "show\nwait 25\nshow", "--offline"));
+            var shows = run.Shows(PlayerRun.ToMelee + "show\nwait 25\nshow", "--offline");
             Assert.Contains("topPanel/BattleTopItem(Clone)[5]/txtSort: \"6\"", shows[1]);
             Assert.Equal(5, shows[1].Split('\n').Count(l => l.StartsWith("Enemy-")));
             Assert.Contains("deadCountText: \"1\"", shows[2]);

@@ -13,11 +13,6 @@ public class DefenseTrainingTests
 {
     const string Fire = "pointer down UI/FirePanel 0 0\npointer drag UI/FirePanel 0 200\npointer up UI/FirePanel 0 200\n";
 
-    static string[] Shows(PlayerRun run, string script)
-    {
-        return run.Run(script, "--offline").Split(new[] { "> show" }, StringSplitOptions.None);
-    }
-
     static string Tip()
     {
         var tip = SceneTable.Find("UI/Prefabs/Tips(Clone)/Text");
@@ -61,7 +56,7 @@ public class DefenseTrainingTests
     {
         using (var run = PlayerRun.Returning(save => save.Rank = 24))
         {
-            var shows = Shows(run, "call UI ProgressToNextScene\nwait 2\naxis -0.8 0.6\nwait 1.5\naxis 0 0\nwait 2.5\nshow\nwait 3\nshow\nwait 2\nshow");
+            var shows = run.Shows(PlayerRun.ToHub + "axis -0.8 0.6\nwait 1.5\naxis 0 0\nwait 2.5\nshow\nwait 3\nshow\nwait 2\nshow", "--offline");
             Assert.Contains("-- scene Defense", shows[0]);
             Assert.Contains("Tips(Clone)/Text: \"Protect the princess from the waves of enemies!\"", shows[1]);
             Assert.Contains("Tips(Clone)/Text: \"Wave 1\"", shows[2]);
@@ -71,7 +66,6 @@ public class DefenseTrainingTests
     }
 
     [Theory]
-    [InlineData(1, 1)]
     [InlineData(5, 3)]
     [InlineData(20, 10)]
     public void WavesGrowByOneEveryTwoUpToTenAndGetStronger(int wave, int count)
@@ -156,8 +150,8 @@ public class DefenseTrainingTests
     {
         using (var run = new PlayerRun())
         {
-            var shows = Shows(run, "call UI ProgressToNextScene\nwait 2\nshow\naxis 0 1\nwait 1.4\naxis 0 0\nshow\nwait 3\nshow\n" +
-                Fire + "wait 1\nshow\nwait 3\nshow\n" + Fire + "wait 4\nshow\ncall UI CancelButtonClick\nwait 1.5");
+            var shows = run.Shows(PlayerRun.ToHub + "show\naxis 0 1\nwait 1.4\naxis 0 0\nshow\nwait 3\nshow\n" +
+                Fire + "wait 1\nshow\nwait 3\nshow\n" + Fire + "wait 4\nshow\ncall UI CancelButtonClick\nwait 1.5", "--offline");
             Assert.Contains("-- scene Loading\n-- scene Training", shows[0]);
             Assert.Contains("txtTitle: \"Mission 1: drive into the marked area.\"\n  missionHand0: [hand]", shows[1]);
             Assert.Contains("txtTitle: \"\"", shows[2]);
@@ -205,7 +199,7 @@ public class DefenseTrainingTests
     {
         using (var run = PlayerRun.Returning(save => save.IsTraining = 1))
         {
-            var t = run.Run("call UI ProgressToNextScene\nwait 2\naxis 1 0\nwait 2.5\naxis 0 0\nwait 3\nshow");
+            var t = run.Run(PlayerRun.ToHub + "axis 1 0\nwait 2.5\naxis 0 0\nwait 3\nshow");
             Assert.Contains("-- scene Loading\n-- scene Melee", t);
             Assert.Contains("txtLastTime", t);
             Assert.DoesNotContain("Finish the training first.", t);

@@ -4,8 +4,6 @@ using Xunit;
 // Jobs 2 to 4 of issue 4: the hub's header, driving into the buildings, the settings panel.
 public class HubTests
 {
-    const string ToHub = "call UI ProgressToNextScene\nwait 2\n";
-
     static PlayerRun Returning(int rank = 0)
     {
         return PlayerRun.Returning(save =>
@@ -23,7 +21,7 @@ public class HubTests
         using (var run = Returning(14))
         {
             // Into the Melee building, back from Loading: Main starts a second time.
-            var t = run.Run(ToHub + "show\naxis 0 -1\nwait 2.5\naxis 0 0\ncall UI CancelButtonClick\nwait 1\ncall NetManager(Clone)[1] DisConnect");
+            var t = run.Run(PlayerRun.ToHub + "show\naxis 0 -1\nwait 2.5\naxis 0 0\ncall UI CancelButtonClick\nwait 1\ncall NetManager(Clone)[1] DisConnect");
             foreach (var line in new[] { "txtName: \"Ace\"", "txtLevel: \"Lv3\"", "progressImage: size 225x32", "labRank: \"Sergeant\"", "iconRank: [rank_03]", "iconRankStar: [star-2]", "txtGold: \"250\"" })
             {
                 Assert.Contains(line, t);
@@ -42,7 +40,7 @@ public class HubTests
     {
         using (var run = Returning())
         {
-            var t = run.Run(ToHub + "axis " + axis + "\nwait 1.5\nshow\nwait 2");
+            var t = run.Run(PlayerRun.ToHub + "axis " + axis + "\nwait 1.5\nshow\nwait 2");
             Assert.Contains("Tips(Clone)/Text: \"" + tip + "\"", t);
             Assert.DoesNotContain("-- scene Loading", t);
         }
@@ -53,9 +51,8 @@ public class HubTests
     {
         using (var run = Returning())
         {
-            var t = run.Run(ToHub + "call UI ShowConfigPanel\nshow\ncall UI/mainSetPanel CloseClick\nshow\nkey Escape\nshow\n" +
+            var shows = run.Shows(PlayerRun.ToHub + "call UI ShowConfigPanel\nshow\ncall UI/mainSetPanel CloseClick\nshow\nkey Escape\nshow\n" +
                 "call UI/mainSetPanel CloseClick\naxis 0.8 -0.6\nwait 1.5\nshow");
-            var shows = t.Split(new[] { "> show" }, System.StringSplitOptions.None);
             Assert.Contains("mainSetPanel/txtTitle: \"Settings\"", shows[1]);
             Assert.DoesNotContain("mainSetPanel", shows[2]);
             Assert.Contains("mainSetPanel/txtTitle: \"Settings\"", shows[3]);

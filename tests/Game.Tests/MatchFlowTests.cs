@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -9,18 +8,17 @@ using RangerNet;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static InProcess;
 
 // Issue 9: the flow of an offline Melee match around the battle: HUD, respawn, emotes, leaving early and
 // the results, through the player and in-process on the Melee scene of the player's table.
 public class MatchFlowTests
 {
-    const string ToMelee = "call UI ProgressToNextScene\nwait 2\ncall UI StartMelee\nwait 4\n";
-
     static string[] Shows(string script)
     {
         using (var run = PlayerRun.Returning())
         {
-            return run.Run(ToMelee + script, "--offline").Split(new[] { "> show" }, StringSplitOptions.None);
+            return run.Shows(PlayerRun.ToMelee + script, "--offline");
         }
     }
 
@@ -32,11 +30,6 @@ public class MatchFlowTests
         cb.enemys.ForEach(e => e.enabled = false);
         cb.character.GetComponent<Tank>().MagneticRange = 0;
         return cb;
-    }
-
-    static string Text(string path)
-    {
-        return GameObject.Find(path).GetComponent<Text>().text;
     }
 
     [Fact]
@@ -104,19 +97,11 @@ public class MatchFlowTests
         Assert.Contains("setPanel/txtTips: \"Leaving now gives no rewards.\"", shows[1]);
         Assert.Contains("labRank: \"Private\"", shows[2]);
         Assert.Contains("labRank: \"Private\"", Shows("call UI CancelButtonClick\nwait 2\nshow")[1]);
-        foreach (var pause in new[] { false, true })
-        {
-            var cb = Melee();
-            if (pause)
-            {
-                Runtime.Pause(true);
-            }
-            else
-            {
-                cb.muc.setPanel.GetComponent<SetPanel>().Return();
-            }
-            Assert.Null(RangerNetwork.room);
-        }
+        Melee().muc.setPanel.GetComponent<SetPanel>().Return();
+        Assert.Null(RangerNetwork.room);
+        Melee();
+        Runtime.Pause(true);
+        Assert.Null(RangerNetwork.room);
     }
 
     [Fact]

@@ -58,11 +58,12 @@ public class MatchTests
     [Theory]
     [InlineData("StartMelee", "", "Melee")]
     [InlineData("startTeam", "--offline", "Team")]
+    [InlineData("startRoyale", "", "Royale")]
     public void WithoutTheServerTheMatchIsPlayedOffline(string start, string option, string scene)
     {
         using (var run = PlayerRun.Returning())
         {
-            var t = run.Run("call UI ProgressToNextScene\nwait 2\ncall UI " + start + "\nwait 14\nwait 3\nquit", option + " --server 127.77.250.250");
+            var t = run.Run(PlayerRun.ToHub + "call UI " + start + "\nwait 14\nwait 3\nquit", option + " --server 127.77.250.250");
             int loaded = t.IndexOf("-- scene " + scene, StringComparison.Ordinal);
             Assert.True(loaded > 0, t);
             Assert.Equal(option == "", loaded > t.IndexOf("> wait 3", StringComparison.Ordinal));

@@ -63,21 +63,13 @@ public sealed class Live : IDisposable
     /// <summary>Starts the player on the run's data folder and takes it to the hub (after the start commands).</summary>
     public Live(PlayerRun run, string host, string start = "")
     {
-        var player = new Uri(typeof(SceneTable).Assembly.CodeBase).LocalPath;
-        process = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\" --data \"" + run.Data + "\" --load 0.2 --server " + host)
-        {
-            UseShellExecute = false,
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            StandardOutputEncoding = Encoding.UTF8,
-        });
+        process = run.Start("--load 0.2 --server " + host);
         DataReceivedEventHandler add = (s, e) => { lock (output) output.AppendLine(e.Data); };
         process.OutputDataReceived += add;
         process.ErrorDataReceived += add;
         process.BeginOutputReadLine();
         process.BeginErrorReadLine();
-        Do(start + "\ncall UI ProgressToNextScene\nwait 2");
+        Do(start + "\n" + PlayerRun.ToHub);
         frames = new Thread(() =>
         {
             try
@@ -132,12 +124,12 @@ public sealed class Live : IDisposable
         }
     }
 
-    /// <summary>The screen now.</summary>
-    public string Show()
+    /// <summary>What the command (the screen or the world) prints now.</summary>
+    public string Show(string command = "show")
     {
-        Do("show\nwait 0");
+        Do(command + "\nwait 0");
         var t = Until("\n> wait 0\n");
-        return t.Substring(t.LastIndexOf("> show\n", StringComparison.Ordinal));
+        return t.Substring(t.LastIndexOf("> " + command + "\n", StringComparison.Ordinal));
     }
 
     public void Dispose()

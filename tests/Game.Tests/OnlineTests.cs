@@ -52,18 +52,11 @@ public class OnlineTests
         }
     }
 
-    static string World(Live p)
-    {
-        p.Do("world\nwait 0");
-        var t = p.Until("\n> wait 0\n");
-        return t.Substring(t.LastIndexOf("> world\n", StringComparison.Ordinal));
-    }
-
     static string World(Live p, Func<string, bool> ok, int seconds = 15)
     {
         for (var end = DateTime.Now.AddSeconds(seconds); ; Thread.Sleep(200))
         {
-            var w = World(p);
+            var w = p.Show("world");
             if (ok(w))
             {
                 return w;
@@ -100,7 +93,7 @@ public class OnlineTests
     {
         for (int i = 0; ; i++)
         {
-            var w = World(p);
+            var w = p.Show("world");
             var me = Tank(w, owner);
             var t = target(w);
             double dx = t[0] - N(me, 1), dz = t[1] - N(me, 3), d = Math.Sqrt(dx * dx + dz * dz);
@@ -172,14 +165,14 @@ public class OnlineTests
             }
             // Royale's AI drop in at any time.
             Func<string, string[]> lasting = w => Objects(w).Where(o => scene != "Royale" || !o.StartsWith("Enemy")).ToArray();
-            Assert.Equal(lasting(wa), lasting(World(b)));
+            Assert.Equal(lasting(wa), lasting(b.Show("world")));
 
             a.Do("axis 0.5 0.8");
             Thread.Sleep(1000);
             a.Do("axis 0 0");
             Thread.Sleep(1000);
-            var there = Tank(World(a), "ace");
-            var seen = Tank(World(b), "ace");
+            var there = Tank(a.Show("world"), "ace");
+            var seen = Tank(b.Show("world"), "ace");
             Assert.InRange(N(seen, 1), N(there, 1) - 0.3, N(there, 1) + 0.3);
             Assert.InRange(N(seen, 3), N(there, 3) - 0.3, N(there, 3) + 0.3);
             Assert.InRange(N(seen, 4), N(there, 4) - 2, N(there, 4) + 2);
@@ -219,22 +212,22 @@ public class OnlineTests
             }
             Func<string, double[]> bea = w => new[] { N(Tank(w, "bea"), 1), N(Tank(w, "bea"), 3) };
             var gap = Drive(a, "ace", bea, 10, 20);
-            var spot = bea(World(a));
+            var spot = bea(a.Show("world"));
             Fire(a, gap);
             World(b, w => w.Contains("\nBullet(Clone)"), 2);
             World(b, w => N(Tank(w, "bea"), 5) <= 80);
-            for (int i = 0; !Tank(World(a), "bea").Groups[11].Success; i++)
+            for (int i = 0; !Tank(a.Show("world"), "bea").Groups[11].Success; i++)
             {
                 Assert.True(i < 6, "Bea survives");
                 Thread.Sleep(1400);
                 Fire(a, gap);
             }
-            Assert.Equal("1", Tank(World(a), "bea").Groups[7].Value);
+            Assert.Equal("1", Tank(a.Show("world"), "bea").Groups[7].Value);
             // Ace's health bar stays Ace's own.
             Assert.DoesNotContain("HealthFill: fill 0\n", a.Show());
             b.Until("Text: \"Ace <color=");
             b.Until("resetPanel/btnResurrection");
-            wb = World(b);
+            wb = b.Show("world");
             Assert.NotEqual("0", Tank(wb, "ace").Groups[6].Value);
             Assert.DoesNotContain("ROOM_KILL_COUNT=0", wb);
             b.Do("call UI/resetPanel ResetButtonClick");
@@ -269,10 +262,10 @@ public class OnlineTests
             Assert.Equal(4, Count(wb, @"Enemy-\d+ bea/\d+ Scene"));
             Assert.Equal(scene == "Team" ? 3 : 1, Count(wb, @"(ResourcePoints/\w|RangerNetManager)\(Clone\) bea/\d+ Scene"));
             Thread.Sleep(1000);
-            Assert.NotEqual(Enemies(wb), Enemies(World(b)));
+            Assert.NotEqual(Enemies(wb), Enemies(b.Show("world")));
             var clock = Regex.Match(b.Show(), "txtLastTime: \"(.*)\"").Groups[1].Value;
             b.Do("wait 6");
-            wb = World(b);
+            wb = b.Show("world");
             Assert.Equal(1, Count(wb, @"Crate\(Clone\) bea/\d+ Scene"));
             if (scene == "Melee")
             {

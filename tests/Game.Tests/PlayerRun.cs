@@ -16,6 +16,11 @@ using Xunit;
 /// </summary>
 public sealed class PlayerRun : IDisposable
 {
+    /// <summary>From the start screen to the hub; and on into an offline Melee match.</summary>
+    public const string ToHub = "call UI ProgressToNextScene\nwait 2\n", ToMelee = ToHub + "call UI StartMelee\nwait 4\n";
+
+    public static readonly string Player = new Uri(typeof(SceneTable).Assembly.CodeBase).LocalPath;
+
     public readonly string Data = Path.Combine(Path.GetTempPath(), "player-" + Guid.NewGuid().ToString("N"));
 
     public PlayerRun()
@@ -57,19 +62,25 @@ public sealed class PlayerRun : IDisposable
         return pairs.Where(p => p[0] == key).Select(p => p[1]).FirstOrDefault();
     }
 
+    /// <summary>Starts the player on the data folder with the options, its streams redirected.</summary>
+    public Process Start(string options)
+    {
+        return Process.Start(new ProcessStartInfo("mono", "\"" + Player + "\" --data \"" + Data + "\" " + options)
+        {
+            UseShellExecute = false,
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            StandardOutputEncoding = Encoding.UTF8,
+        });
+    }
+
     /// <summary>Runs the commands and returns the transcript, which must show no game exception.</summary>
     public string Run(string script, string options = "")
     {
         var file = Path.GetTempFileName();
         File.WriteAllText(file, script);
-        var info = new ProcessStartInfo("mono", string.Format("\"{0}\" --data \"{1}\" --script \"{2}\" {3}", new Uri(typeof(SceneTable).Assembly.CodeBase).LocalPath, Data, file, options))
-        {
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            StandardOutputEncoding = Encoding.UTF8,
-        };
-        using (var p = Process.Start(info))
+        using (var p = Start("--script \"" + file + "\" " + options))
         {
             var output = p.StandardOutput.ReadToEndAsync();
             var errors = p.StandardError.ReadToEndAsync();
@@ -83,6 +94,12 @@ public sealed class PlayerRun : IDisposable
             Assert.True(done && !transcript.Contains("Exception:"), transcript);
             return transcript;
         }
+    }
+
+    /// <summary>The transcript split at each "show": [1] is what the first one printed.</summary>
+    public string[] Shows(string script, string options = "")
+    {
+        return Run(script, options).Split(new[] { "> show" }, StringSplitOptions.None);
     }
 
     public void Dispose()

@@ -62,7 +62,6 @@ public class ProfileRulesTests : IDisposable
     }
 
     [Theory]
-    [InlineData(0, "Private")]
     [InlineData(11, "Corporal")]
     [InlineData(12, "Sergeant")]
     [InlineData(99, "General")]

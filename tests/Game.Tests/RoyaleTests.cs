@@ -2,28 +2,16 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BelvoTix;
-using RangerNet;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
+using static InProcess;
 
 // Issue 11: the offline Royale match. The drop runs through the player; props, the safe zone and the
 // results need the world and run in-process on the Royale scene of the player's table.
-public class RoyaleTests : System.IDisposable
+public class RoyaleTests
 {
     readonly List<string> tips = new List<string>();
-
-    // Offline, as the player's --offline: Loading then starts the match at once.
-    public RoyaleTests()
-    {
-        Runtime.internetReachability = NetworkReachability.NotReachable;
-    }
-
-    public void Dispose()
-    {
-        Runtime.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-    }
 
     // The scene a second after it starts, the aircraft on its way.
     static RoyaleController Royale(int decoration = 0)
@@ -52,31 +40,11 @@ public class RoyaleTests : System.IDisposable
                 e.enabled = false;
                 e.LifeBase = e.Life = 10000;
             }
-            var tip = GameObject.FindGameObjectWithTag("Tips");
-            var text = tip == null ? null : tip.GetComponentInChildren<Text>().text;
+            var text = Tip();
             if (text != null && (tips.Count == 0 || tips.Last() != text))
             {
                 tips.Add(text);
             }
-        }
-    }
-
-    static string Text(string path)
-    {
-        return GameObject.Find(path).GetComponent<Text>().text;
-    }
-
-    static void Pointer(bool down)
-    {
-        var fire = GameObject.Find("UI/FirePanel").GetComponent<EventTriggerListener>();
-        var data = new PointerEventData(EventSystem.current) { position = new Vector2(0, 100) };
-        if (down)
-        {
-            fire.OnPointerDown(data);
-        }
-        else
-        {
-            fire.OnPointerUp(data);
         }
     }
 
@@ -85,8 +53,8 @@ public class RoyaleTests : System.IDisposable
     {
         using (var run = PlayerRun.Returning())
         {
-            var shows = run.Run("call UI ProgressToNextScene\nwait 2\ncall UI startRoyale\nwait 4\nshow\ncall UI ParachuteClick\n" +
-                "pointer down UI/FirePanel 0 0\nshow\nwait 34\nshow", "--offline").Split(new[] { "> show" }, System.StringSplitOptions.None);
+            var shows = run.Shows(PlayerRun.ToHub + "call UI startRoyale\nwait 4\nshow\ncall UI ParachuteClick\n" +
+                "pointer down UI/FirePanel 0 0\nshow\nwait 34\nshow", "--offline");
             Assert.Contains("btnParachute: button", shows[1]);
             Assert.Contains("txtLastPerson: \"10 left\"", shows[1]);
             Assert.Contains("smallMap: [small-map]  size 200x200\n    SmallMapItem(Clone): [small-map-tank]", shows[1]);
@@ -98,17 +66,6 @@ public class RoyaleTests : System.IDisposable
             Assert.DoesNotContain("slider", shows[2]);
             Assert.True(shows[2].Split('\n').Count(l => l.StartsWith("Enemy-")) < 9);
             Assert.Equal(9, shows[3].Split('\n').Count(l => l.StartsWith("Enemy-")));
-        }
-    }
-
-    [Fact]
-    public void WithoutAServerTheMatchStartsOfflineAfter15Seconds()
-    {
-        using (var run = PlayerRun.Returning())
-        {
-            var t = run.Run("call UI ProgressToNextScene\nwait 2\ncall UI startRoyale\nwait 14\nshow\nwait 3", "--server 127.77.250.250");
-            Assert.Contains("matchingPanel/cancelButton", t);
-            Assert.Contains("-- scene Royale", t.Substring(t.IndexOf("> show")));
         }
     }
 
@@ -147,7 +104,7 @@ public class RoyaleTests : System.IDisposable
         Assert.InRange(shells.Count, 2, 16);
 
         var tank = Drop(rc);
-        Pointer(true);
+        Pointer("down", 100);
         Assert.False(tank.slider.gameObject.activeSelf);
         tank.transform.position = shells[0].transform.position + new Vector3(4, 0, 0);
         Runtime.Run(0.5f);
@@ -156,9 +113,9 @@ public class RoyaleTests : System.IDisposable
         Assert.Equal("prop-collect", tank.propAudioSource.clip.name);
         Assert.Equal("Shells", Text("UI/restorePanel/RestoreButton(Clone)/txtTitle"));
         Assert.Equal("10", Text("UI/restorePanel/RestoreButton(Clone)/txtCount"));
-        Pointer(true);
+        Pointer("down", 100);
         Assert.True(tank.slider.gameObject.activeSelf);
-        Pointer(false);
+        Pointer("up", 100);
         Runtime.Frame();
         Assert.Equal("9", Text("UI/restorePanel/RestoreButton(Clone)/txtCount"));
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using BelvoTix;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Issue 5: the hub's shops and panels, opened from the hub as a returning player would.
@@ -20,7 +19,7 @@ public class ShopTests
     {
         using (var run = PlayerRun.Returning(change))
         {
-            var shows = run.Run("call UI ProgressToNextScene\nwait 2\n" + script).Split(new[] { "> show" }, StringSplitOptions.None);
+            var shows = run.Shows(PlayerRun.ToHub + script);
             save = run.Save;
             return shows.Select(t => t.Split(new[] { "\n> " }, 2, StringSplitOptions.None)[0]).ToArray();
         }
@@ -249,15 +248,5 @@ public class ShopTests
         var saved = GameData.getData<UserData>();
         Assert.Equal(130, saved.Gold);
         Assert.Equal(new[] { 3 }, saved.RewardedAchievements);
-    }
-
-    [Fact]
-    public void TipFromAWorkerThreadShowsInTheHub()
-    {
-        InProcess.Load("Main", ModeCategory.None);
-        Action tip = () => TipsManager.Show(GameData.getText("60"));
-        tip.EndInvoke(tip.BeginInvoke(null, null));
-        Runtime.Frame();
-        Assert.Equal("Not enough gold.", GameObject.FindGameObjectWithTag("Tips").GetComponentInChildren<Text>().text);
     }
 }

@@ -56,7 +56,7 @@ public class StartScreenTests
     {
         using (var run = new PlayerRun())
         {
-            var t = run.Run("type UI/inputField Ace\ncall UI ProgressToNextScene\nwait 2");
+            var t = run.Run("type UI/inputField Ace\n" + PlayerRun.ToHub);
             Assert.Contains("-- scene Loading\n-- scene Training", t);
             Assert.Equal("Ace", run.Save.Name);
         }
@@ -65,12 +65,9 @@ public class StartScreenTests
     [Fact]
     public void LaterStartGoesToTheHub()
     {
-        using (var run = new PlayerRun())
+        using (var run = PlayerRun.Returning())
         {
-            var save = run.Save;
-            save.MainGuided = 1;
-            run.Save = save;
-            var t = run.Run("call UI ProgressToNextScene\nwait 2");
+            var t = run.Run(PlayerRun.ToHub);
             Assert.Contains("-- scene Main", t);
             Assert.DoesNotContain("-- scene Loading", t);
         }

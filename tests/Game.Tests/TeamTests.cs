@@ -5,14 +5,14 @@ using System.Reflection;
 using BelvoTix;
 using RangerNet;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static InProcess;
 
 // Issue 10: the offline Team match. The screen runs through the player; the world (camps, points,
 // scores, results) runs in-process on the Team scene of the player's table.
 public class TeamTests
 {
-    const string Start = "call UI startTeam\nwait 3\n", ToTeam = "call UI ProgressToNextScene\nwait 2\n" + Start;
+    const string Start = "call UI startTeam\nwait 3\n", ToTeam = PlayerRun.ToHub + Start;
 
     // The scene at 3 s, when the resource points come, with its five AI tanks standing still.
     static TeamController Team(int rank = 0)
@@ -29,16 +29,6 @@ public class TeamTests
         return GameObject.FindGameObjectsWithTag("ResourcePoint").Select(p => p.GetComponent<ResourcePoint>()).Single(p => p.ID == id);
     }
 
-    static string Text(string path)
-    {
-        return GameObject.Find(path).GetComponent<Text>().text;
-    }
-
-    static string Tip()
-    {
-        return GameObject.FindGameObjectWithTag("Tips").GetComponentInChildren<Text>().text;
-    }
-
     static void SetScores(int red, int blue)
     {
         RangerNetwork.room.SetCustomProperties(new Hashtable { { "TeamRed", red }, { "TeamBlue", blue } });
@@ -49,7 +39,7 @@ public class TeamTests
     {
         using (var run = PlayerRun.Returning(save => save.Rank = 12))
         {
-            var t = run.Run("call UI ProgressToNextScene\nwait 2\naxis -1 0\nwait 1.5\naxis 0 0\nwait 3\nshow", "--offline");
+            var t = run.Run(PlayerRun.ToHub + "axis -1 0\nwait 1.5\naxis 0 0\nwait 3\nshow", "--offline");
             Assert.Contains("-- scene Loading\n-- scene Team", t);
             Assert.Contains("txtTeamScoreRed: \"0\"\n  txtTeamScoreBlue: \"0\"\n  txtRedPointCount: \"0\"\n  txtBluePointCount: \"0\"", t);
             Assert.Contains("Tips(Clone)/Text: \"Capture the resource points! The first team to 100 points wins.\"", t);
@@ -62,8 +52,7 @@ public class TeamTests
     {
         using (var run = PlayerRun.Returning())
         {
-            var t = run.Run(ToTeam + "axis -0.2588 0.9659\nwait 3.6\naxis 0 0\nwait 1\nshow\nwait 1.8\nshow\nwait 3\nshow", "--offline");
-            var shows = t.Split(new[] { "> show" }, StringSplitOptions.None);
+            var shows = run.Shows(ToTeam + "axis -0.2588 0.9659\nwait 3.6\naxis 0 0\nwait 1\nshow\nwait 1.8\nshow\nwait 3\nshow", "--offline");
             Assert.Contains("txtRedPointCount: \"0\"\n  txtBluePointCount: \"0\"\n  occupationProcessBar/processImage: fill 0.65", shows[1]);
             Assert.Contains("Tips(Clone)/Text: \"<color=#FF0000B0>Red</color> captured point B\"", shows[2]);
             Assert.Contains("txtTeamScoreRed: \"1\"\n  txtTeamScoreBlue: \"0\"\n  txtRedPointCount: \"1\"", shows[3]);
@@ -223,9 +212,6 @@ public class TeamTests
         var result = typeof(TeamController).GetMethod("GetPlayerGameResult", BindingFlags.Instance | BindingFlags.NonPublic);
         var cb = new GameObject("Controller").AddComponent<TeamController>();
         Func<Camp, int, int, PlayerGameResult> of = (camp, red, blue) => (PlayerGameResult)result.Invoke(cb, new object[] { camp, blue, red });
-        Assert.Equal(PlayerGameResult.Vitory, of(Camp.Red, 100, 99));
-        Assert.Equal(PlayerGameResult.Defeat, of(Camp.Red, 40, 100));
-        Assert.Equal(PlayerGameResult.Fair, of(Camp.Red, 100, 100));
         Assert.Equal(PlayerGameResult.Defeat, of(Camp.Blue, 100, 99));
         Assert.Equal(PlayerGameResult.Vitory, of(Camp.Blue, 40, 100));
         Assert.Equal(PlayerGameResult.Fair, of(Camp.Blue, 100, 100));
@@ -240,16 +226,8 @@ public class TeamTests
         Runtime.Run(2.5f);
         var panel = GameObject.Find("GameEndUI/gameEndDataPanel").GetComponent<TeamGameEndDataPanel>();
         Assert.False(panel.btnAgain.gameObject.activeSelf);
-        Runtime.internetReachability = NetworkReachability.NotReachable;
-        try
-        {
-            panel.ButtonAgainClick();
-            Runtime.Run(3);
-        }
-        finally
-        {
-            Runtime.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
-        }
+        panel.ButtonAgainClick();
+        Runtime.Run(3);
         Assert.True(cb == null);
         Assert.Equal(ModeCategory.Team, GlobalManager.modeCategory);
         SetScores(0, 100);

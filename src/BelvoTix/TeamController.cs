@@ -306,7 +306,6 @@ namespace BelvoTix
 
                         GameEndRankPanel gp = tuc.gameEndRankPanel.GetComponent<GameEndRankPanel>();
                         
-                        gp.ShowRank();
 
                         TeamGameEndDataPanel gedp = tuc.gameEndDataPanel.GetComponent<TeamGameEndDataPanel>();
 
@@ -350,6 +349,7 @@ namespace BelvoTix
                         gedp.txtBlueScore.text = blueScore.ToString();
 
                         GlobalManager.AddStar(star);
+                        gp.ShowRank();
                         GlobalManager.AddGold(gold);
                         GlobalManager.AddAdShowCount();
                         GlobalManager.AddTotalPlay(result == PlayerGameResult.Vitory);

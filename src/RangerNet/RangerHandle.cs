@@ -31,7 +31,7 @@ namespace RangerNet
         public static bool isInBattleScene;
 
         /// <summary>
-        /// JoinBattleScence spawns every event in this list, in list order.
+        /// JoinBattleScence spawns every event in this list, in list order, then empties it.
         /// </summary>
         public static List<InstantiateEvent> instantiateQueue = new List<InstantiateEvent>();
 
@@ -217,6 +217,7 @@ namespace RangerNet
             {
                 Instantiate(instantiateEvent);
             }
+            instantiateQueue.Clear();
         }
     }
 }

@@ -64,7 +64,7 @@ public class ApiTests
                 p.Do(input + "99" + verify);
                 p.Until("\"This invitation code does not exist.\"");
                 p.Do(input + popular + verify);
-                p.Until("\"This device has already used an invitation code.\"");
+                p.Until("\"This invitation code has reached its limit of uses.\"");
                 p.Do(input + friend + verify);
                 p.Until("\"You got 200 gold!\"");
                 var screen = p.Show();

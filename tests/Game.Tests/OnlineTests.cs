@@ -306,7 +306,19 @@ public class OnlineTests
             if (scene == "Team")
             {
                 Assert.Equal(new[] { 35, 5 }, new[] { goldA, goldB });
+                return;
             }
-        });
+            // Both go back to the hub and queue again: the second match holds each player's tank once.
+            a.Do("call GameEndUI/sceneFader FadeTo Main\nwait 2\ncall UI " + start);
+            a.Until("Queue!");
+            b.Do("call GameEndUI/sceneFader FadeTo Main\nwait 2\ncall UI " + start);
+            foreach (var p in new[] { b, a })
+            {
+                p.Until("-- scene " + scene, 30);
+                var w = World(p, x => Tank(x, "ace").Success && Tank(x, "bea").Success);
+                Assert.Equal(2, Count(w, @"Tanks/Tank4\(Clone\) "));
+                Assert.DoesNotContain("Exception", p.Text);
+            }
+        }, scene == "Melee");
     }
 }

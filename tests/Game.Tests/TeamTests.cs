@@ -203,6 +203,8 @@ public class TeamTests
         Assert.Equal(red > blue ? new[] { "Ace" } : red < blue ? new[] { foe.NickName } : new string[0], mvps);
         Assert.Equal(gold0 + gold, save.Gold);
         Assert.Equal(new[] { rank, level, experience }, new[] { save.Rank, save.Level, save.Experience });
+        Assert.Equal(rank == 6 ? "Corporal" : "Private", Text("GameEndUI/gameEndRankPanel/labRank"));
+        Assert.Equal("star-" + rank % 6, GameObject.Find("GameEndUI/gameEndRankPanel/iconRankStar").GetComponent<UnityEngine.UI.Image>().sprite.name);
         Assert.Equal(new[] { 1, red > blue ? 1 : 0, red > blue ? 0 : 1 }, new[] { save.TotalPlayCount, save.TotalSuccessCount, save.TotalFailureCount });
     }
 

@@ -5,6 +5,7 @@ using System.Reflection;
 using BelvoTix;
 using RangerNet;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static InProcess;
 
@@ -204,7 +205,7 @@ public class TeamTests
         Assert.Equal(gold0 + gold, save.Gold);
         Assert.Equal(new[] { rank, level, experience }, new[] { save.Rank, save.Level, save.Experience });
         Assert.Equal(rank == 6 ? "Corporal" : "Private", Text("GameEndUI/gameEndRankPanel/labRank"));
-        Assert.Equal("star-" + rank % 6, GameObject.Find("GameEndUI/gameEndRankPanel/iconRankStar").GetComponent<UnityEngine.UI.Image>().sprite.name);
+        Assert.Equal("star-" + rank % 6, GameObject.Find("GameEndUI/gameEndRankPanel/iconRankStar").GetComponent<Image>().sprite.name);
         Assert.Equal(new[] { 1, red > blue ? 1 : 0, red > blue ? 0 : 1 }, new[] { save.TotalPlayCount, save.TotalSuccessCount, save.TotalFailureCount });
     }
 

@@ -83,9 +83,8 @@ public class CameraManager : MonoBehaviour
                     // size 5.5 changes x by -0.275.
                     x -= Input.GetAxis("Mouse X") * 0.025f * size;
                     y -= Input.GetAxis("Mouse Y") * 0.025f * size;
-                    // Only positive axis values set isMove here, so a drag purely left or down
-                    // leaves it unchanged.
-                    if (Input.GetAxis("Mouse X") > 0 || Input.GetAxis("Mouse Y") > 0)
+                    // Any axis movement sets isMove here.
+                    if (Input.GetAxis("Mouse X") != 0 || Input.GetAxis("Mouse Y") != 0)
                     {
                         isMove = true;
                     }
@@ -111,11 +110,11 @@ public class CameraManager : MonoBehaviour
         //鼠标滚动放大缩小摄像机  
         if (Input.GetAxis("Mouse ScrollWheel") < 0 && size <= maxSize)
         {
-            size += 0.4f;
+            size = Mathf.Clamp(size + 0.4f, minSize, maxSize);
         }
         if (Input.GetAxis("Mouse ScrollWheel") > 0 && size >= minSize)
         {
-            size -= 0.4f;
+            size = Mathf.Clamp(size - 0.4f, minSize, maxSize);
         }
         /// <summary>
         /// 增加了对手机的支持，判断拖动屏幕通过改变摄像机的X和Y值，完成摄像机的摆动，与鼠标类似

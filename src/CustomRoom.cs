@@ -205,7 +205,7 @@ public class CustomRoom : MonoBehaviourBase {
 	{
 		if (RangerNetwork.room != null && RangerNetwork.IsMasterClient) {
 			Hashtable roomHashtable = new Hashtable ();
-			roomHashtable.Add ("ROOM_KILL_COUNT", modeCategory);
+			roomHashtable.Add (GlobalManager.ROOM_CUSTOM_MODE, modeCategory);
 
 			RangerNetwork.room.SetCustomProperties (roomHashtable);
 

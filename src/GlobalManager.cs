@@ -49,7 +49,7 @@ public class GlobalManager
     /// <summary>
     /// 记录模式
     /// </summary>
-    public const string ROOM_CUSTOM_MODE = "ROOM_KILL_COUNT";
+    public const string ROOM_CUSTOM_MODE = "ROOM_CUSTOM_MODE";
 
     public static string loadingSceneName = "Main";
     public static int selectLevel = 1;

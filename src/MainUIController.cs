@@ -45,7 +45,7 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
     bool isShowedAd = false;
     private int RemainingSecond = 0; //倒计时 秒数
     private bool IsStartADTime = true;    //开始倒计时 
-    bool isDone = false;
+    volatile bool isDone = false;
     bool createUserResult;
     public GameObject previewPanel;
     public GameObject tank1Obj;
@@ -476,6 +476,7 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
         }
         catch (Exception)
         {
+            createUserResult = false;
         }
 
         isDone = true;

@@ -205,6 +205,10 @@ public class NetWorkSend : MonoBehaviour
         pack.Push((short)CustomTarget.Others);
         pack.Push((short)CustomEvent.PropertiesChange);
         pack.Push((short)target);//参数的类型,房间属性还是玩家属性
+        if (target == PropertiesChangedTarget.Player)
+        {
+            pack.Push(RangerNetwork.userID, Encoding.Unicode); //玩家ID
+        }
         byte[] bt = GameUtility.ObjectToBytes(ht);
         pack.Push(bt.Length);
         pack.Push(bt);
@@ -241,10 +245,16 @@ public class NetWorkSend : MonoBehaviour
             RangerView[] views2 = view.transform.GetComponentsInChildren<RangerView>();
             foreach (RangerView item in views2)
             {
-                foreach (Component item2 in item.components)
+                if (item.components != null)
                 {
-                    IRunObservable itf = item2 as IRunObservable;
-                    itf.OnRangerSerializePush(pack);
+                    foreach (Component item2 in item.components)
+                    {
+                        IRunObservable itf = item2 as IRunObservable;
+                        if (itf != null)
+                        {
+                            itf.OnRangerSerializePush(pack);
+                        }
+                    }
                 }
             }
         }
@@ -559,10 +569,18 @@ public class NetWorkSend : MonoBehaviour
                                 foreach (Component item2 in item.components)
                                 {
                                     IRunObservable itf = item2 as IRunObservable;
-                                    itf.OnRangerSerializeRead(br);
+                                    if (itf != null)
+                                    {
+                                        itf.OnRangerSerializeRead(br);
+                                    }
                                 }
                             }
                         }
+                    }
+                    else
+                    {
+                        // Its data has no length, so the views after it can't be found: they wait for the next packet.
+                        break;
                     }
                 }
             }
@@ -675,7 +693,7 @@ public class NetWorkSend : MonoBehaviour
                 }
                 break;
             case PropertiesChangedTarget.Player:
-                string userID = br.ReadString();
+                string userID = br.ReadUnicodeString();
                 RangerPlayer player = RangerHandle.GetPlayer(userID);
                 if (player != null)
                 {

@@ -105,7 +105,7 @@ public class OnScreenLogger : MonoBehaviour
 
         // New gameObject: we parent it to the helper
         GUIText guiText = new GameObject("Log", typeof(GUIText)).GetComponent<GUIText>();
-        guiText.gameObject.layer = 11;
+        guiText.gameObject.layer = DebugLayer;
         guiText.fontSize = LogFontSize;
         guiText.gameObject.hideFlags = HideFlags.HideInHierarchy;
         GameUtility.Parent(guiText.transform, this.transform);

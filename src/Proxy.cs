@@ -343,7 +343,7 @@ public class ServerProxyManager : MonoBehaviour
         {
             OnMsgUdpSetup(br);
         }
-        else if (id < mMessageHandlers.Length && mMessageHandlers[id] != null && !mMessageHandlers[id].Target.Equals(null))
+        else if (id < mMessageHandlers.Length && mMessageHandlers[id] != null && (mMessageHandlers[id].Target == null || !mMessageHandlers[id].Target.Equals(null)))
         {
             mMessageHandlers[id](br);
         }
@@ -487,6 +487,7 @@ public class ServerProxyManager : MonoBehaviour
                             int sessionID = reader.ReadUInt16();
                             if (sessionID == MaxUdpScoutMessages)
                             {
+                                isPingOrAck = true;
                                 Int16 id = reader.ReadInt16();
                                 if (id >= 0 && id < KeptPingRecord)
                                 {
@@ -575,7 +576,7 @@ public class ServerProxyManager : MonoBehaviour
         Thread connectingThread = new Thread(TryConnectThread);
         connectingThread.Start();
         yield return CoroutineUtils.OnEnter;
-        while (!connectingThread.Join(1000))
+        while (!connectingThread.Join(0))
         {
             yield return CoroutineUtils.OnUpdate;
         }

@@ -182,9 +182,9 @@ public class RangerNetCallback : MonoBehaviour,IRunCallback {
 
 					if (roomHashtable != null) {
 
-						if (roomHashtable ["ROOM_KILL_COUNT"] != null) {
+						if (roomHashtable [GlobalManager.ROOM_CUSTOM_MODE] != null) {
 
-							ModeCategory modeCategory = (ModeCategory)roomHashtable ["ROOM_KILL_COUNT"];
+							ModeCategory modeCategory = (ModeCategory)roomHashtable [GlobalManager.ROOM_CUSTOM_MODE];
 
 							CustomRoom customRoom = GameObject.FindObjectOfType<CustomRoom> ();
 

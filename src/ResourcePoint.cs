@@ -99,7 +99,7 @@ public class ResourcePoint : RangerMonoBehaviour {
                         occupier.ProcessTime = Time.time;
 
                         //3.启动保有进度条
-                        if (occupier.Tank.gameObject.tag == "Tank" && occupier.Tank.Camp != camp)
+                        if (occupier.Tank != null && occupier.Tank.gameObject.tag == "Tank" && occupier.Tank.Camp != camp)
                         {
                             var occupationProcessBar = tuc.occupationProcessBar.GetComponent<OccupationProcessBar>();
                             occupationProcessBar.StartProcess(PROCESS_TIME, this);

@@ -80,7 +80,10 @@ public class RoyaleGameEndDataPanel : MonoBehaviourBase
         mTexture.Apply();
 
         byte[] originBytes = mTexture.EncodeToPNG();
-        byte[] thumbBytes = ScaleTexture(mTexture, 100, 100).EncodeToPNG();
+        Texture2D thumbTexture = ScaleTexture(mTexture, 100, 100);
+        byte[] thumbBytes = thumbTexture.EncodeToPNG();
+        Destroy(mTexture);
+        Destroy(thumbTexture);
 
         pluginObject = new AndroidJavaClass(className).CallStatic<AndroidJavaObject>("GetInstance", gameObject.name);
         pluginObject.Call("ShareImage", (int)scene, originBytes, thumbBytes);

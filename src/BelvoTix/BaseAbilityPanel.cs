@@ -61,7 +61,7 @@ namespace BelvoTix
                 Tank tank = cb.character.GetComponent<Tank>();
                 List<KeyValuePair<int, int>> list1 = tank.baseAbilityDic.Where(a => a.Value != 3).ToList();
                 //3个随机结果
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < 3 && list1.Count > 0; i++)
                 {
                     int n = UnityEngine.Random.Range(0, list1.Count);
                     list.Add(list1[n].Key);

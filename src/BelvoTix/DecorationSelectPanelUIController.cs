@@ -41,6 +41,11 @@ namespace BelvoTix
                 selectedDecorationData = decorationDatas.First(d => d.ID == defaultDecorationId);
                 selectedDecorationIsUnlocked = true;
             }
+            else
+            {
+                selectedDecorationData = null;
+                selectedDecorationIsUnlocked = true;
+            }
 
 
         }

@@ -112,7 +112,7 @@ namespace BelvoTix
                         GlobalManager.AddKillCount(this.totalKillCount);
                         Invoke("DelayShowSuccess", 3);
                     }
-                    if (enemys.Count == 0)
+                    else if (enemys.Count == 0)
                     {
                         timeCache = Time.time;
                         this.defenseState = DefenseState.EndWait;

@@ -236,11 +236,11 @@ namespace BelvoTix
             GlobalManager.AddGold(gold);
             GlobalManager.AddAdShowCount();
             GlobalManager.AddTotalPlay(true);
-            if (m.Sort == 1)
+            if (mineSort == 1)
             {
                 GlobalManager.AddMvpCount();
             }
-            GlobalManager.AddKillCount(m.KillCount);
+            GlobalManager.AddKillCount(m != null ? m.KillCount : 0);
             GlobalManager.AddLevelExperience(GRADE_EXPERIENCE);
             GameEndPanel gameEndPanel = muc.gameEndPanel.GetComponent<GameEndPanel>();
             gameEndPanel.txtGoldCount.GetComponent<CountTo>().countTo(gold);

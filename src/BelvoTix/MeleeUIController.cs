@@ -292,6 +292,7 @@ namespace BelvoTix
 
         private void OnApplicationPause(bool pauseStatus)
         {
+            bool wasPaused = isPaused;
             isPaused = pauseStatus;
             if (isPaused)
             {
@@ -300,7 +301,7 @@ namespace BelvoTix
                     RangerNetwork.LeaveRoom();
                 }
             }
-            else
+            else if (wasPaused)
             {
                 sceneFader.FadeTo("Main");
             }

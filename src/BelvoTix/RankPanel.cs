@@ -33,7 +33,7 @@ namespace BelvoTix
         List<UserT> users;
         int rank;
 
-        bool isDone;
+        volatile bool isDone;
 
         string deviceID = string.Empty;
         MainUIController muc;
@@ -154,13 +154,15 @@ namespace BelvoTix
 
         public void getData(int rankType)
         {
+            List<UserT> list = null;
+            int userRank = 0;
             try
             {
-                users = ApiManager.List(rankType);
+                list = ApiManager.List(rankType);
 
                 if (!string.IsNullOrEmpty(deviceID))
                 {
-                    rank = ApiManager.Rank(deviceID, rankType);
+                    userRank = ApiManager.Rank(deviceID, rankType);
                 }
             }
             catch (Exception e)
@@ -168,7 +170,13 @@ namespace BelvoTix
                 print(e.Message);
             }
 
-            isDone = true;
+            // A fetch for a rank type that is no longer shown is dropped.
+            if (rankType == this.rankType)
+            {
+                users = list;
+                rank = userRank;
+                isDone = true;
+            }
         }
 
         void Update()

@@ -246,6 +246,7 @@ namespace BelvoTix
 
         void OnApplicationPause(bool pauseStatus)
         {
+            bool wasPaused = isPaused;
             isPaused = pauseStatus;
             if (isPaused)
             {
@@ -255,7 +256,7 @@ namespace BelvoTix
                     RangerNetwork.LeaveRoom();
                 }
             }
-            else
+            else if (wasPaused)
             {
                 sceneFader.FadeTo("Main");
             }

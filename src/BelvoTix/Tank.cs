@@ -758,8 +758,8 @@ namespace BelvoTix
 
         public void OnCollisionExit(Collision c)
         {
-            if (c.gameObject.tag != "Plane" && c.gameObject.tag != "Bullet" && c.gameObject.tag != "Enemy" &&
-                    c.gameObject.tag != "HeliPad" && c.gameObject.tag != "Crate")         //如果碰撞消失不是飞机，子弹，敌人，直升飞机降落点，地板（即是，墙壁，障碍物）
+            if (c.gameObject.tag != "Tank" && c.gameObject.tag != "Plane" && c.gameObject.tag != "Bullet" && c.gameObject.tag != "Enemy" &&
+                    c.gameObject.tag != "HeliPad" && c.gameObject.tag != "Crate")         //如果碰撞消失不是坦克，飞机，子弹，敌人，直升飞机降落点，地板（即是，墙壁，障碍物）
             {
                 IsStop = false;
             }

@@ -135,9 +135,9 @@ namespace BelvoTix
                         {
                             if (redScore > blueScore)
                             {
-                                successPanel.gameObject.SetActive(true);
+                                failurePanel.gameObject.SetActive(true);
                                 GlobalManager.AddStar(-1);
-                                labGet.text = GameData.getText("35");
+                                labGet.text = GameData.getText("36");
                                 txtExpCount.text = "X" + 10.ToString();
 
                                 GlobalManager.AddLevelExperience(10);
@@ -145,7 +145,7 @@ namespace BelvoTix
                             else if (redScore < blueScore)
                             {
 
-                                failurePanel.gameObject.SetActive(true);
+                                successPanel.gameObject.SetActive(true);
                                 GlobalManager.AddStar(1);
                                 labGet.text = GameData.getText("35");
                                 txtExpCount.text = "X" + 20.ToString();

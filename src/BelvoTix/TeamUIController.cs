@@ -188,6 +188,7 @@ namespace BelvoTix
 
         void OnApplicationPause(bool pauseStatus)
         {
+            bool wasPaused = isPaused;
             this.isPaused = pauseStatus;
             if (isPaused){
                 if (RangerNetwork.room != null)
@@ -195,7 +196,7 @@ namespace BelvoTix
                     RangerNetwork.LeaveRoom();
                 }
                
-            }else{
+            }else if (wasPaused){
                 sceneFader.FadeTo("Main");
             }
         }

@@ -64,7 +64,7 @@ namespace BelvoTix
                     this.Invoke("GoToMenu", 3f);
                 }
                 GameObject enemy = GameObject.FindGameObjectWithTag("Enemy");
-                if (enemy == null)
+                if (character != null && enemy == null)
                 {
                     tuc.txtTitle.text = string.Empty;
 

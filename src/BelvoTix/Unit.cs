@@ -380,6 +380,7 @@ namespace BelvoTix
 								if (Time.time >= buff.EndTime) {
 										buff.removeFrom (this);
 										Buffs.Remove (buff);
+										i--;
 								} else {
 										// 执行Buff
 										if (!buff.isFirstExecute) {

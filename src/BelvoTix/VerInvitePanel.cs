@@ -29,7 +29,7 @@ public class VerInvitePanel : MonoBehaviour
 
     public GameObject loadingPanel;
     private MainUIController muc;
-    private bool isVerDone = false;
+    private volatile bool isVerDone = false;
     private ValidationInvitationResponse valInvResponse;
     // Use this for initialization
     void Start()
@@ -100,6 +100,7 @@ public class VerInvitePanel : MonoBehaviour
         }
         catch (Exception e)
         {
+            valInvResponse = null;
             TipsManager.Show(GameData.getText("78"), null);
         }
 

@@ -150,9 +150,9 @@ namespace BriroTix
             if (RangerNetwork.room != null)
             {
                 Hashtable customProperties = RangerNetwork.room.CustomProperties;
-                if (customProperties != null && customProperties["ROOM_KILL_COUNT"] != null)
+                if (customProperties != null && customProperties[GlobalManager.ROOM_CUSTOM_MODE] != null)
                 {
-                    ModeCategory category = (ModeCategory)customProperties["ROOM_KILL_COUNT"];
+                    ModeCategory category = (ModeCategory)customProperties[GlobalManager.ROOM_CUSTOM_MODE];
                     if (category == ModeCategory.Melee)
                     {
                         GlobalManager.modeCategory = ModeCategory.Melee;

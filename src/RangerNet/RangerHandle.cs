@@ -167,7 +167,7 @@ namespace RangerNet
 
         public static void RangerDestroy(RangerView view)
         {
-            print("Destory " + view.ID);
+            print("Destory " + (view != null ? view.ID.ToString() : "null"));
 
             if (view != null)
             {

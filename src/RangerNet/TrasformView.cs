@@ -50,6 +50,7 @@ namespace RangerNet
         {
             lerpRate = normalLerpRate;
             PlayerPosition = transform.position;
+            PlayerRotation = transform.rotation;
         }
 
         /// <summary>

@@ -265,9 +265,7 @@ public class GameServer
     }
 
     /// <summary>
-    /// [i16 target][i16 event][body] goes on as [i16 Ok][i16 event][body]. A player's property
-    /// change gets the sender's id after its target, as OpPropertiesChangedEvent reads it
-    /// (BinaryReader.ReadString).
+    /// [i16 target][i16 event][body] goes on as [i16 Ok][i16 event][body].
     /// </summary>
     private void Relay(Peer peer, BinaryReader br)
     {
@@ -275,17 +273,6 @@ public class GameServer
         short evt = br.ReadInt16();
         NetPacket pack = Answer(UserMessage.OpCustom);
         pack.Push(evt);
-        if (evt == (short)CustomEvent.PropertiesChange)
-        {
-            short which = br.ReadInt16();
-            pack.Push(which);
-            if (which == (short)PropertiesChangedTarget.Player)
-            {
-                MemoryStream id = new MemoryStream();
-                new BinaryWriter(id).Write(peer.ID);
-                pack.Push(id.ToArray());
-            }
-        }
         pack.Push(Rest(br));
         List<Peer> players = peer.Room == null ? new List<Peer>() : peer.Room.Players;
         SendTo(players.Where(p => target == CustomTarget.All || p != peer), pack);

@@ -225,6 +225,11 @@ namespace UnityEngine
         {
             mb.m_Awoken = true;
             Message(mb, "Awake");
+            // As in Unity, each script hears OnApplicationPause(false) once it has woken.
+            if (!mb.m_Destroyed && mb.enabled)
+            {
+                Send(mb, "OnApplicationPause", true, false);
+            }
         }
 
         static void RunStarts()

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using BelvoTix;
 using GemTD_API.Communication.Response;
 using LitJson;
 using UnityEngine;
@@ -19,12 +20,12 @@ public class ApiTests
         using (var run = PlayerRun.Returning(s => { s.Rank = 12; s.Wave = 3; s.ChickenCount = 4; }))
         {
             Assert.True(ApiManager.Create("zed", "Zed", "Japan", 1, 30, 2, 9));
-            using (var p = new Live(run, server.Host, "type UI/inputField Bob"))
+            using (var p = new Live(run, server.Host, "type UI/inputField Bob & Co"))
             {
                 p.Do("call UI ShowRankPanel");
                 var t = p.Until("rankPanel/txtYouRank: \"2\"");
                 var rows = "rankPanel/rankContentPanel/RankPanelItem(Clone)";
-                foreach (var line in new[] { "/txtName: \"Zed\"", "/headImage: [Japan]", "/txtLevel: \"Major\"", "[1]/txtRank: \"2\"", "[1]/txtName: \"Bob\"", "[1]/headImage: [Olimpic-Movement]", "[1]/txtLevel: \"Sergeant\"", "[1]/bgImage: size 600x60" })
+                foreach (var line in new[] { "/txtName: \"Zed\"", "/headImage: [Japan]", "/txtLevel: \"Major\"", "[1]/txtRank: \"2\"", "[1]/txtName: \"Bob & Co\"", "[1]/headImage: [Olimpic-Movement]", "[1]/txtLevel: \"Sergeant\"", "[1]/bgImage: size 600x60" })
                 {
                     Assert.Contains(rows + line, t);
                 }
@@ -35,13 +36,44 @@ public class ApiTests
                 p.Do("click UI/rankPanel/chickenButton");
                 p.Until(rows + "/txtLevel: \"4\"");
                 Assert.Contains(rows + "[1]/txtName: \"Zed\"", p.Show());
+                // Without the server the list goes and the network tip shows.
+                server.Dispose();
+                p.Do("click UI/rankPanel/waveButton");
+                p.Until("\"Network error, please try again later.\"");
+                Assert.DoesNotContain(rows, p.Show());
                 p.Do("call UI/rankPanel Close");
                 Assert.DoesNotContain("rankPanel", p.Show());
             }
             var save = run.Save;
             Assert.Equal(File.ReadAllText(Path.Combine(run.Data, "device-id.txt")), save.DeviceID);
-            Assert.Equal("Bob", save.Name);
+            Assert.Equal("Bob & Co", save.Name);
             Assert.Equal("Olimpic-Movement", save.ImageName);
+        }
+    }
+
+    // Two rank buttons pressed one after the other: the first list, answering last, is not shown
+    // under the second's heading. In-process on the hub of the player's table.
+    [Fact]
+    public void ALateListOfAnotherRankTypeIsDropped()
+    {
+        using (new Serving())
+        {
+            Assert.True(ApiManager.Create("zed", "Zed", "", 1, 0, 2, 9));
+            Assert.True(ApiManager.Create("amy", "Amy", "", 1, 0, 5, 1));
+            InProcess.Load("Main", ModeCategory.None);
+            var panel = GameObject.Find("UI").GetComponent<MainUIController>().rankPanel.GetComponent<RankPanel>();
+            panel.gameObject.SetActive(true);
+            panel.showChickenRank();
+            Func<string[]> names = () => panel.rankContentPanel.GetComponentsInChildren<RankPanelItem>().Select(r => r.txtName.text).ToArray();
+            for (int i = 0; i < 50 && names().Length == 0; i++)
+            {
+                Thread.Sleep(100);
+                Runtime.Frame();
+            }
+            Assert.Equal(new[] { "Amy", "Zed" }, names());
+            panel.getData(3);
+            Runtime.Run(0.1f);
+            Assert.Equal(new[] { "Amy", "Zed" }, names());
         }
     }
 

@@ -223,6 +223,15 @@ public class BattleTests
         Assert.True(skills[0].coolingImage.gameObject.activeSelf);
         Runtime.Run(17);
         Assert.False(skills[0].coolingImage.gameObject.activeSelf);
+
+        // With two base abilities left below level 3, the next level up offers those two.
+        foreach (var key in tank.baseAbilityDic.Keys.Skip(2).ToList())
+        {
+            tank.baseAbilityDic[key] = 3;
+        }
+        tank.LevelUp();
+        Runtime.Frame();
+        Assert.Equal(2, GameObject.Find("UI/baseAbilityPanel").GetComponentsInChildren<BaseAbilityButton>().Length);
     }
 
     [Fact]

@@ -96,6 +96,22 @@ public class DefenseTrainingTests
         Assert.Equal(2, cb.Wave);
     }
 
+    [Fact]
+    public void AFallenPrincessEndsTheRoundThoughTheWaveIsCleared()
+    {
+        var cb = Defense();
+        while (cb.defenseState != DefenseState.EndMonster)
+        {
+            Runtime.Run(0.5f);
+        }
+        Princess().TakeDamage(10000, null);
+        Runtime.Frame();
+        var tank = cb.character.GetComponent<Tank>();
+        cb.enemys.ToList().ForEach(e => e.TakeDamage(e.Life, tank));
+        Runtime.Run(0.5f);
+        Assert.Equal(DefenseState.End, cb.defenseState);
+    }
+
     [Theory]
     [InlineData(5, 5)]
     [InlineData(1, 2)]

@@ -102,6 +102,9 @@ public class MatchFlowTests
         Melee();
         Runtime.Pause(true);
         Assert.Null(RangerNetwork.room);
+        Runtime.Pause(false);
+        Runtime.Run(2);
+        Assert.NotNull(GameObject.Find("UI").GetComponent<MainUIController>());
     }
 
     [Fact]

@@ -96,10 +96,13 @@ public class MatchTests
             a.Do("toggle UI/customRoomPanel/toggleTeam on");
             b.Until("customRoomPanel/toggleTeam: on");
             a.Do("call UI/customRoomPanel StartBattle");
-            foreach (var p in new[] { a, b })
-            {
-                Assert.Contains("-- scene Loading", p.Until("-- scene Team"));
-            }
+            // Bea's phone stalls on Loading until Ace's Team has set the room's kill count.
+            b.Until("-- scene Loading");
+            b.Stall(true);
+            Assert.Contains("-- scene Loading", a.Until("-- scene Team"));
+            Thread.Sleep(1500);
+            b.Stall(false);
+            b.Until("-- scene Team");
         }
     }
 

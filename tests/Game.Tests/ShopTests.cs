@@ -131,6 +131,19 @@ public class ShopTests
         Assert.Equal(saved, save.Heros[0].CurrentDecorationID);
     }
 
+    [Fact]
+    public void WithoutADecorationConfirmKeepsNoneAlsoAfterAPreview()
+    {
+        UserData save;
+        const string open = "call UI/tankFactoryPanel showDecorationSelectPanel\n", confirm = "call " + Decor + " onConfirmButtonClicked\nshow\n";
+        var shows = Run(null, Factory + open + confirm + open + "call " + Decor + "/contentPanel/DecorationItem(Clone)[1] onToggleValueChange true\n" +
+            "call " + Decor + " closePanel\n" + open + confirm, out save);
+        Assert.DoesNotContain("decorationSelectPanel", shows[1]);
+        Assert.DoesNotContain("decorationSelectPanel", shows[2]);
+        Assert.DoesNotContain("ConfirmWindow", shows[2]);
+        Assert.Equal(-1, save.Heros[0].CurrentDecorationID);
+    }
+
     [Theory]
     [InlineData(100, true)]
     [InlineData(50, false)]

@@ -221,6 +221,22 @@ public class TeamTests
         Assert.Equal(PlayerGameResult.None, of(Camp.None, 100, 0));
     }
 
+    [Theory]
+    [InlineData(60, 40, false)]
+    [InlineData(40, 60, true)]
+    public void TheSuccessPanelShowsTheBlueCampsOwnOutcome(int red, int blue, bool won)
+    {
+        var cb = Team(5);
+        cb.character.GetComponent<Tank>().Camp = Camp.Blue;
+        SetScores(red, blue);
+        var tuc = GameObject.Find("UI").GetComponent<TeamUIController>();
+        tuc.ShowTeamSuccessPanel();
+        var panel = tuc.teamSuccessPanel.GetComponent<TeamSuccessPanel>();
+        Assert.Equal(new[] { won, !won }, new[] { panel.successPanel.activeSelf, panel.failurePanel.activeSelf });
+        Assert.Equal(won ? 6 : 4, GlobalManager.getUserData().Rank);
+        Assert.Equal(GameData.getText(won ? "35" : "36"), panel.labGet.text);
+    }
+
     [Fact]
     public void AfterTheMatchAgainPlaysTeamOnceMoreAndReturnGoesToTheHub()
     {

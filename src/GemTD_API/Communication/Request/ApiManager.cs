@@ -18,7 +18,7 @@ public class ApiManager
     public static bool Create(string deviceID, string name, string imageName, int level, int score, int chickenCount, int damage)
     {
         string sign = EncryptUtils.MD5Encrypt("DeviceID=" + deviceID + "Name=" + name + "ImageName=" + imageName + "Level=" + level + "Score=" + score + "Gold=0Damage=" + damage + "ChickenTimes=" + chickenCount + "Key=" + key);
-        string postData = "DeviceID=" + deviceID + "&Name=" + name + "&ImageName=" + imageName + "&Level=" + level + "&Score=" + score + "&Gold=0&Damage=" + damage + "&ChickenTimes=" + chickenCount + "&Sign=" + sign;
+        string postData = "DeviceID=" + deviceID + "&Name=" + System.Uri.EscapeDataString(name) + "&ImageName=" + imageName + "&Level=" + level + "&Score=" + score + "&Gold=0&Damage=" + damage + "&ChickenTimes=" + chickenCount + "&Sign=" + sign;
         var url = apiUrl + "user/Create";
         var result = HttpUtils.HttpPost(url, postData);
 

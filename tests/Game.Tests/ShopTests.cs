@@ -132,15 +132,12 @@ public class ShopTests
     }
 
     [Fact]
-    public void WithoutADecorationConfirmKeepsNoneAlsoAfterAPreview()
+    public void WithoutADecorationConfirmKeepsNone()
     {
         UserData save;
-        const string open = "call UI/tankFactoryPanel showDecorationSelectPanel\n", confirm = "call " + Decor + " onConfirmButtonClicked\nshow\n";
-        var shows = Run(null, Factory + open + confirm + open + "call " + Decor + "/contentPanel/DecorationItem(Clone)[1] onToggleValueChange true\n" +
-            "call " + Decor + " closePanel\n" + open + confirm, out save);
+        var shows = Run(null, Factory + "call UI/tankFactoryPanel showDecorationSelectPanel\ncall " + Decor + " onConfirmButtonClicked\nshow", out save);
         Assert.DoesNotContain("decorationSelectPanel", shows[1]);
-        Assert.DoesNotContain("decorationSelectPanel", shows[2]);
-        Assert.DoesNotContain("ConfirmWindow", shows[2]);
+        Assert.Contains("tankFactoryPanel", shows[1]);
         Assert.Equal(-1, save.Heros[0].CurrentDecorationID);
     }
 

@@ -245,16 +245,18 @@ public class NetWorkSend : MonoBehaviour
             RangerView[] views2 = view.transform.GetComponentsInChildren<RangerView>();
             foreach (RangerView item in views2)
             {
-                if (item.components != null)
+                if (item.components == null)
                 {
-                    foreach (Component item2 in item.components)
+                    continue;
+                }
+                foreach (Component item2 in item.components)
+                {
+                    IRunObservable itf = item2 as IRunObservable;
+                    if (itf == null)
                     {
-                        IRunObservable itf = item2 as IRunObservable;
-                        if (itf != null)
-                        {
-                            itf.OnRangerSerializePush(pack);
-                        }
+                        continue;
                     }
+                    itf.OnRangerSerializePush(pack);
                 }
             }
         }
@@ -569,10 +571,11 @@ public class NetWorkSend : MonoBehaviour
                                 foreach (Component item2 in item.components)
                                 {
                                     IRunObservable itf = item2 as IRunObservable;
-                                    if (itf != null)
+                                    if (itf == null)
                                     {
-                                        itf.OnRangerSerializeRead(br);
+                                        continue;
                                     }
+                                    itf.OnRangerSerializeRead(br);
                                 }
                             }
                         }

@@ -171,12 +171,13 @@ namespace BelvoTix
             }
 
             // A fetch for a rank type that is no longer shown is dropped.
-            if (rankType == this.rankType)
+            if (rankType != this.rankType)
             {
-                users = list;
-                rank = userRank;
-                isDone = true;
+                return;
             }
+            users = list;
+            rank = userRank;
+            isDone = true;
         }
 
         void Update()

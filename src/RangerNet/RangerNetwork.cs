@@ -91,20 +91,20 @@ namespace RangerNet
         /// </summary>
         private static void SetOffLine()
         {
-            RangerRoom r = new RangerRoom();
-            r.ID = 1;
-            r.playerList = new List<RangerPlayer>();
+            RangerRoom offLineRoom = new RangerRoom();
+            offLineRoom.ID = 1;
+            offLineRoom.playerList = new List<RangerPlayer>();
 
-            RangerPlayer rp = new RangerPlayer();
-            rp.ID = userID;
-            rp.NickName = playerName;
-            r.playerList.Add(rp);
-            player = rp;
-            room = r;
+            RangerPlayer offLinePlayer = new RangerPlayer();
+            offLinePlayer.ID = userID;
+            offLinePlayer.NickName = playerName;
+            offLineRoom.playerList.Add(offLinePlayer);
+            player = offLinePlayer;
+            room = offLineRoom;
             masterClientID = userID;
             if (GlobalManager.modeCategory == ModeCategory.Team)
             {
-                rp.Camp = Camp.Red;
+                offLinePlayer.Camp = Camp.Red;
             }
         }
 

@@ -53,8 +53,8 @@ namespace RangerNet
                 return;
             }
 
-            Hashtable customProps = propertiesToSet.StripToStringKeys() as Hashtable;
-            Hashtable expectedProps = expectedValues.StripToStringKeys() as Hashtable;
+            Hashtable customProps = propertiesToSet.StripToStringKeys();
+            Hashtable expectedProps = expectedValues.StripToStringKeys();
 
 
             // no expected values -> set locally
@@ -84,7 +84,7 @@ namespace RangerNet
                 return;
             }
             
-            Hashtable customProps = propertiesToSet.StripToStringKeys() as Hashtable;
+            Hashtable customProps = propertiesToSet.StripToStringKeys();
             this.CustomProperties.Merge(customProps);
             this.CustomProperties.StripKeysWithNullValues(); 
         }

@@ -44,8 +44,8 @@ namespace RangerNet
                 return;
             }
 
-            Hashtable customProps = propertiesToSet.StripToStringKeys() as Hashtable;
-            Hashtable expectedProps = expectedValues.StripToStringKeys() as Hashtable;
+            Hashtable customProps = propertiesToSet.StripToStringKeys();
+            Hashtable expectedProps = expectedValues.StripToStringKeys();
 
 
             // no expected values -> set locally
@@ -74,7 +74,7 @@ namespace RangerNet
                 return;
             }
 
-            Hashtable customProps = propertiesToSet.StripToStringKeys() as Hashtable;
+            Hashtable customProps = propertiesToSet.StripToStringKeys();
             
             this.CustomProperties.Merge(customProps);
             this.CustomProperties.StripKeysWithNullValues();  // while being merged, null-values were copied but should be removed locally

@@ -90,9 +90,9 @@ public class AchievementPanelController : BelvoTix.UIPanelBase
     {
         int condition = achievementData.Condition;
         int progress = 0;
-        AchievementCategory categoryInt = (AchievementCategory)achievementData.Category;
+        AchievementCategory category = (AchievementCategory)achievementData.Category;
         // Reads the user stat that matches the category; an unknown category leaves progress at 0.
-        switch (categoryInt)
+        switch (category)
         {
             case AchievementCategory.Rank:
                 progress = userData.Rank;

@@ -121,8 +121,8 @@ public class CameraManager : MonoBehaviour
         /// </summary>
         if (Input.touchCount == 1)
         {
-            Touch deltaPos = Input.GetTouch(0);
-            if (deltaPos.phase == TouchPhase.Moved)
+            Touch touch = Input.GetTouch(0);
+            if (touch.phase == TouchPhase.Moved)
             {
                 bool isPointerOverGameObject = false;
                 if (Application.platform == RuntimePlatform.WindowsEditor ||

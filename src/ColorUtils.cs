@@ -16,11 +16,11 @@ public static class ColorUtils
         {
             hex = hex.Substring(2);
         }
-        float[] c = { 1, 1, 1, 1 };
+        float[] rgba = { 1, 1, 1, 1 };
         for (int i = 0; i * 2 < hex.Length; i++)
         {
-            c[i] = byte.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber) / 255f;
+            rgba[i] = byte.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber) / 255f;
         }
-        return new Color(c[0], c[1], c[2], c[3]);
+        return new Color(rgba[0], rgba[1], rgba[2], rgba[3]);
     }
 }

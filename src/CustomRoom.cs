@@ -144,13 +144,13 @@ public class CustomRoom : MonoBehaviourBase {
 		RemoveUserPanel (player.ID);
 
 		if (camp == Camp.Red) {
-			GameObject obj = Instantiate (customRoomUserPanelPrefab, redContent.transform) as GameObject;
+			GameObject obj = Instantiate (customRoomUserPanelPrefab, redContent.transform);
 			CustomRoomUserPanel curup = obj.GetComponent<CustomRoomUserPanel> ();
 			curup.userID = player.ID;
 			curup.txtNickName.text = player.NickName;
 
 		} else if (camp == Camp.Blue) {
-			GameObject obj = Instantiate (customRoomUserPanelPrefab, blueContent.transform) as GameObject;
+			GameObject obj = Instantiate (customRoomUserPanelPrefab, blueContent.transform);
 
 			CustomRoomUserPanel curup = obj.GetComponent<CustomRoomUserPanel> ();
 			curup.userID = player.ID;

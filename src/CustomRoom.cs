@@ -144,15 +144,15 @@ public class CustomRoom : MonoBehaviourBase {
 		RemoveUserPanel (player.ID);
 
 		if (camp == Camp.Red) {
-			GameObject obj = Instantiate (customRoomUserPanelPrefab, redContent.transform);
-			CustomRoomUserPanel curup = obj.GetComponent<CustomRoomUserPanel> ();
+			GameObject panelObj = Instantiate (customRoomUserPanelPrefab, redContent.transform);
+			CustomRoomUserPanel curup = panelObj.GetComponent<CustomRoomUserPanel> ();
 			curup.userID = player.ID;
 			curup.txtNickName.text = player.NickName;
 
 		} else if (camp == Camp.Blue) {
-			GameObject obj = Instantiate (customRoomUserPanelPrefab, blueContent.transform);
+			GameObject panelObj = Instantiate (customRoomUserPanelPrefab, blueContent.transform);
 
-			CustomRoomUserPanel curup = obj.GetComponent<CustomRoomUserPanel> ();
+			CustomRoomUserPanel curup = panelObj.GetComponent<CustomRoomUserPanel> ();
 			curup.userID = player.ID;
 			curup.txtNickName.text = player.NickName;
 		}

@@ -184,9 +184,9 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
             RemainingSecond--;
             if (RemainingSecond > 0)
             {
-                int miite = RemainingSecond / 60;
+                int minutes = RemainingSecond / 60;
                 int seconds = RemainingSecond % 60;
-                txtAdTime.text = string.Format("{0}:{1}", string.Format("{0:D2}", miite), string.Format("{0:D2}", seconds));
+                txtAdTime.text = string.Format("{0}:{1}", string.Format("{0:D2}", minutes), string.Format("{0:D2}", seconds));
             }
             else
             {
@@ -243,18 +243,18 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
 
     public void btnAdClick()
     {
-        ConfirmHandleDelegate f = () =>
+        ConfirmHandleDelegate okHandler = () =>
         {
             ShowRewardedAd();
         };
-        ConfirmHandleDelegate cf = () =>
+        ConfirmHandleDelegate cancelHandler = () =>
         {
             UserData userData = GlobalManager.getUserData();
             userData.AdsShowCount = 0;
             GlobalManager.saveUserData(userData);
             btnAds.SetActive(false);
         };
-        ShowConifrmPanel(GameData.getText("34"), f, cf, true);
+        ShowConifrmPanel(GameData.getText("34"), okHandler, cancelHandler, true);
     }
     public void ShowRewardedAd()
     {
@@ -315,7 +315,7 @@ public class MainUIController : BelvoTix.MonoBehaviourBase
                 break;
         }
     }
-    public delegate void AsyncEventHandler(string a, string b, string c);
+    public delegate void AsyncEventHandler(string deviceID, string name, string imageName);
     public void ShowRankPanel()
     {
 

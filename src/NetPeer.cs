@@ -21,11 +21,11 @@ public abstract class NetPeer
     {
         try
         {
-            Socket s = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            s.NoDelay = true;
-            s.Connect(ip, port);
+            Socket connecting = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            connecting.NoDelay = true;
+            connecting.Connect(ip, port);
             received = new NetBuffer(true);
-            socket = s;
+            socket = connecting;
             return true;
         }
         catch (SocketException)
@@ -51,23 +51,23 @@ public abstract class NetPeer
 
     public void Update(float deltaTime)
     {
-        Socket s = socket;
-        if (s == null)
+        Socket current = socket;
+        if (current == null)
         {
             return;
         }
         bool dropped = false;
         try
         {
-            while (s.Poll(0, SelectMode.SelectRead))
+            while (current.Poll(0, SelectMode.SelectRead))
             {
-                int n = s.Receive(chunk);
-                if (n == 0)
+                int count = current.Receive(chunk);
+                if (count == 0)
                 {
                     dropped = true;
                     break;
                 }
-                received.Push(chunk, n);
+                received.Push(chunk, count);
             }
         }
         catch (Exception)
@@ -77,12 +77,12 @@ public abstract class NetPeer
 
         ushort len;
         BinaryReader reader;
-        while (socket == s && (reader = received.Extract(out len)) != null)
+        while (socket == current && (reader = received.Extract(out len)) != null)
         {
             OnReceive(reader);
         }
         OnUpdate(deltaTime);
-        if (dropped && socket == s)
+        if (dropped && socket == current)
         {
             Close();
             OnDisconnect();
@@ -91,11 +91,11 @@ public abstract class NetPeer
 
     public void Close()
     {
-        Socket s = socket;
+        Socket closing = socket;
         socket = null;
-        if (s != null)
+        if (closing != null)
         {
-            s.Close();
+            closing.Close();
         }
     }
 }

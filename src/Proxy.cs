@@ -205,8 +205,8 @@ public class ServerProxyManager : MonoBehaviour
         {
             while (true)
             {
-                ushort l;
-                BinaryReader reader = mUdpBuffer.Extract(out l);
+                ushort len;
+                BinaryReader reader = mUdpBuffer.Extract(out len);
                 if (reader != null)
                 {
                     ProcessMessage(reader);
@@ -231,8 +231,8 @@ public class ServerProxyManager : MonoBehaviour
             mUdpPingTimer -= Time.deltaTime;
             if(mUdpPingTimer < 0f)
             {
-                NetPacket p = NetPacket.Create(UserMessage.Tick, true);
-                Send(p, true);
+                NetPacket pack = NetPacket.Create(UserMessage.Tick, true);
+                Send(pack, true);
                 mUdpPingTimer = 0.2f;
             }
         }
@@ -415,18 +415,18 @@ public class ServerProxyManager : MonoBehaviour
 
     private void OnMsgUdpSetup(BinaryReader br)
     {
-        bool a = br.ReadInt16() > 0;
-        if (a)
+        bool activated = br.ReadInt16() > 0;
+        if (activated)
         {
-            mUdpActivated = a;
+            mUdpActivated = activated;
             mUdpActivating = false;
         }
     }
 
     private void SendUdpScoutMessage()
     {
-        NetPacket p = NetPacket.Create(UserMessage.UdpSetup, true);
-        Send(p, true);
+        NetPacket pack = NetPacket.Create(UserMessage.UdpSetup, true);
+        Send(pack, true);
     }
 
     public void ActivateUdp()
@@ -436,9 +436,9 @@ public class ServerProxyManager : MonoBehaviour
             return;
         }
 
-        NetPacket p = NetPacket.Create(UserMessage.UdpActivate);
-        p.Push((ushort)1);
-        Send(p);
+        NetPacket pack = NetPacket.Create(UserMessage.UdpActivate);
+        pack.Push((ushort)1);
+        Send(pack);
     }
 
     // handle udp close ------------------
@@ -448,9 +448,9 @@ public class ServerProxyManager : MonoBehaviour
         mUdpActivated = false;
         mUdpActivating = false;
 
-        NetPacket p = NetPacket.Create(UserMessage.UdpActivate);
-        p.Push((ushort)0);
-        Send(p);
+        NetPacket pack = NetPacket.Create(UserMessage.UdpActivate);
+        pack.Push((ushort)0);
+        Send(pack);
 
         if(mUdpSocket != null)
         {
@@ -484,8 +484,8 @@ public class ServerProxyManager : MonoBehaviour
                         if (bytes == 6) // ping, message length + ID + session + record ID
                         {
                             stream.Seek(2, SeekOrigin.Begin);
-                            int sessionID = reader.ReadUInt16();
-                            if (sessionID == MaxUdpScoutMessages)
+                            int messageID = reader.ReadUInt16();
+                            if (messageID == MaxUdpScoutMessages)
                             {
                                 isPingOrAck = true;
                                 Int16 id = reader.ReadInt16();

@@ -248,7 +248,7 @@ public class ServerProxyManager : MonoBehaviour
 
     public void Send(NetPacket pack, bool forceUdp = false)
     {
-        int size = (int)pack.Finish();
+        int size = pack.Finish();
         if(forceUdp || (pack.udp && mUdpActivated && mUdpSocket != null))
         {
             pack.Seek(0);

@@ -44,7 +44,7 @@ public class RuneBuyPanelController : UIPanelBase
         _runeImages = runeImages;
         foreach (RuneData data in runes)
         {
-            GameObject obj = GameObject.Instantiate(buyItemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject obj = GameObject.Instantiate(buyItemPrefab, Vector3.zero, Quaternion.identity);
             obj.transform.SetParent(layoutPanel.transform, false);
             RuneBuyItem runeItem = obj.GetComponent<RuneBuyItem>();
             runeItem.descText.text = data.Description;

@@ -29,7 +29,7 @@ public class RuneSelectPanelController : UIPanelBase
         var userRune = userData.Runes.FirstOrDefault(r => r.Index == index);
         foreach (var data in this._runeDatas)
         {
-            var go = (GameObject)UnityEngine.Object.Instantiate(RuneSelectPrefab, Vector3.zero, Quaternion.identity);
+            var go = UnityEngine.Object.Instantiate(RuneSelectPrefab, Vector3.zero, Quaternion.identity);
             go.transform.SetParent(layoutPanel.transform, false);
             var item = go.GetComponent<RuneSelectItem>();
 

@@ -242,16 +242,16 @@ public class NetWorkSend : MonoBehaviour
                 continue;
 
             pack.Push(view.ID);
-            RangerView[] views2 = view.transform.GetComponentsInChildren<RangerView>();
-            foreach (RangerView item in views2)
+            RangerView[] childViews = view.transform.GetComponentsInChildren<RangerView>();
+            foreach (RangerView item in childViews)
             {
                 if (item.components == null)
                 {
                     continue;
                 }
-                foreach (Component item2 in item.components)
+                foreach (Component component in item.components)
                 {
-                    IRunObservable itf = item2 as IRunObservable;
+                    IRunObservable itf = component as IRunObservable;
                     if (itf == null)
                     {
                         continue;
@@ -477,13 +477,13 @@ public class NetWorkSend : MonoBehaviour
             string masterId = br.ReadUnicodeString();//房主ID
             string masterClientBeforeChange = RangerNetwork.masterClientID;
             //先给房主赋值
-            RangerPlayer playerLocal = RangerHandle.GetPlayer(masterClientBeforeChange);
+            RangerPlayer formerMaster = RangerHandle.GetPlayer(masterClientBeforeChange);
             RangerPlayer master = RangerHandle.GetPlayer(masterId);
 
             RangerNetwork.masterClientID = masterId;
-            if (playerLocal != null && masterClientBeforeChange != masterId)
+            if (formerMaster != null && masterClientBeforeChange != masterId)
             {
-                List<RangerView> vlist = playerLocal.views;
+                List<RangerView> vlist = formerMaster.views;
                 int xCount = vlist.Count;
                 if (null != vlist && master != null && master.views != null)
                 {
@@ -568,9 +568,9 @@ public class NetWorkSend : MonoBehaviour
                         {
                             if (item.components != null)
                             {
-                                foreach (Component item2 in item.components)
+                                foreach (Component component in item.components)
                                 {
-                                    IRunObservable itf = item2 as IRunObservable;
+                                    IRunObservable itf = component as IRunObservable;
                                     if (itf == null)
                                     {
                                         continue;
@@ -651,11 +651,11 @@ public class NetWorkSend : MonoBehaviour
         int viewID = br.ReadInt32();//视图ID
         string rpc = br.ReadUnicodeString(); //RPC方法名称
         int bytesLength = br.ReadInt32();
-        object obj = null;
+        object param = null;
         if (bytesLength > 0)
         {
             byte[] parameters = br.ReadBytes(bytesLength);//RPC参数
-            obj = GameUtility.BytesToObject(parameters);
+            param = GameUtility.BytesToObject(parameters);
         }
         RangerView view = RangerHandle.GetView(userID, viewID);
         if (view != null)
@@ -667,9 +667,9 @@ public class NetWorkSend : MonoBehaviour
             //active including self and ancestors
             if (view.gameObject.activeInHierarchy)
             {
-                if (obj != null)
+                if (param != null)
                 {
-                    view.SendMessage(rpc, (object[])obj);
+                    view.SendMessage(rpc, (object[])param);
                 }
                 else
                 {
@@ -744,11 +744,11 @@ public class NetWorkSend : MonoBehaviour
                 {
                     string pID = br.ReadUnicodeString();
                     Camp pcamp = (Camp)br.ReadInt16();
-                    RangerPlayer p = RangerHandle.GetPlayer(pID);
-                    if (p != null)
+                    RangerPlayer roomPlayer = RangerHandle.GetPlayer(pID);
+                    if (roomPlayer != null)
                     {
-                        Camp temcamp = p.Camp;
-                        p.Camp = pcamp;
+                        Camp temcamp = roomPlayer.Camp;
+                        roomPlayer.Camp = pcamp;
                         if (temcamp != pcamp)
                         {
                             CampChangeMessage(pID);

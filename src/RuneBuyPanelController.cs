@@ -44,9 +44,9 @@ public class RuneBuyPanelController : UIPanelBase
         _runeImages = runeImages;
         foreach (RuneData data in runes)
         {
-            GameObject obj = GameObject.Instantiate(buyItemPrefab, Vector3.zero, Quaternion.identity);
-            obj.transform.SetParent(layoutPanel.transform, false);
-            RuneBuyItem runeItem = obj.GetComponent<RuneBuyItem>();
+            GameObject itemObject = GameObject.Instantiate(buyItemPrefab, Vector3.zero, Quaternion.identity);
+            itemObject.transform.SetParent(layoutPanel.transform, false);
+            RuneBuyItem runeItem = itemObject.GetComponent<RuneBuyItem>();
             runeItem.descText.text = data.Description;
             runeItem.priceText.text = data.Price.ToString();
             runeItem.runeImage.sprite = Resources.Load<Sprite>(runeImages[(RuneCategory)data.Category]);

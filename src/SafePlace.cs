@@ -8,19 +8,19 @@ public class SafePlace : MonoBehaviour
     public float r;
 
     [System.NonSerialized]
-    private int n = 36;
+    private int segments = 36;
 
     void Start()
     {
         if (r == 0)
             r = 120;
         LR = GetComponent<LineRenderer>();
-        LR.SetVertexCount(n + 1);
+        LR.SetVertexCount(segments + 1);
 
-        for (int i = 0; i < n + 1; i++)
+        for (int i = 0; i < segments + 1; i++)
         {
-            float x = Mathf.Sin(360f * i / n * Mathf.Deg2Rad) * r;
-            float z = Mathf.Cos(360f * i / n * Mathf.Deg2Rad) * r;
+            float x = Mathf.Sin(360f * i / segments * Mathf.Deg2Rad) * r;
+            float z = Mathf.Cos(360f * i / segments * Mathf.Deg2Rad) * r;
             LR.SetPosition(i, new Vector3(transform.position.x + x, 0.1f, transform.position.z + z));
         }
     }

@@ -25,9 +25,9 @@ public class SceneFader : MonoBehaviour
         while (t > 0f)
         {
             t -= Time.deltaTime;
-            float a = curve.Evaluate(t);
+            float alpha = curve.Evaluate(t);
 
-            img.color = new Color(0, 0, 0, a);
+            img.color = new Color(0, 0, 0, alpha);
             yield return 0;
         }
     }
@@ -39,9 +39,9 @@ public class SceneFader : MonoBehaviour
         while (t < 1f)
         {
             t += Time.deltaTime;
-            float a = curve.Evaluate(t);
+            float alpha = curve.Evaluate(t);
 
-            img.color = new Color(0, 0, 0, a);
+            img.color = new Color(0, 0, 0, alpha);
             yield return 0;
         }
         SceneManager.LoadScene(scene);

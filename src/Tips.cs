@@ -42,9 +42,9 @@ public class Tips : MonoBehaviour
         }
         if (isTransparent)
         {
-            float temp = text.color.a;
-            temp = temp - 0.02f;
-            text.color = new Color(50f / 255f, 50f / 255f, 50f / 255f, temp);
+            float alpha = text.color.a;
+            alpha = alpha - 0.02f;
+            text.color = new Color(50f / 255f, 50f / 255f, 50f / 255f, alpha);
         }
     }
 

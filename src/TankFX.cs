@@ -20,10 +20,10 @@ public class TankFX : MonoBehaviour {
 	/// </summary>
 	/// <param name="fx">Fx.</param>
 	public void ShowFX(FX fx){
-		GameObject fxTF = getFxObj (fx);
+		GameObject fxObj = getFxObj (fx);
 
-		if (fxTF != null) {
-			playParticleSystem(fxTF);
+		if (fxObj != null) {
+			playParticleSystem(fxObj);
 		} else {
 			Debug.LogWarning (fx+" is not found");
 		}
@@ -35,10 +35,10 @@ public class TankFX : MonoBehaviour {
 	/// </summary>
 	/// <param name="fx">Fx.</param>
 	public void HideFX(FX fx){
-		var fxTF = getFxObj (fx);
+		var fxObj = getFxObj (fx);
 
-		if (fxTF != null) {
-			stopParticleSystem(fxTF);
+		if (fxObj != null) {
+			stopParticleSystem(fxObj);
 		} else {
 			Debug.LogWarning (fx+" is not found");
 		}

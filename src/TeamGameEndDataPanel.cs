@@ -55,9 +55,9 @@ public class TeamGameEndDataPanel : MonoBehaviourBase
 
 
             //REDTEAM
-            TeamScoreBoardPanel redteamScore = gameObject.GetComponent<TeamScoreBoardPanel>();
+            TeamScoreBoardPanel teamScore = gameObject.GetComponent<TeamScoreBoardPanel>();
 
-            redteamScore.ShowList(x);
+            teamScore.ShowList(x);
         }
 
     }

@@ -54,7 +54,6 @@ public class TeamGameEndDataPanel : MonoBehaviourBase
             GameObject gameObject = Instantiate(teamScoreBardPanelPrefab, teamDataContentPanel.transform);
 
 
-            //REDTEAM
             TeamScoreBoardPanel teamScore = gameObject.GetComponent<TeamScoreBoardPanel>();
 
             teamScore.ShowList(x);

@@ -470,7 +470,7 @@ namespace BelvoTix
             //根据子弹的速度等
             bullet.power = Power;
             bullet.parentObj = gameObject;
-            bullet.explosionRange = (float)ExplosionRange;
+            bullet.explosionRange = ExplosionRange;
             float vel = MathUtils.GetVelocity(disRate, shootAngle, 25f, 0f);           //计算出初速度
             Rigidbody bulletrigidbody = go.GetComponent<Rigidbody>();   //根据游戏对象得到刚体
             bulletrigidbody.velocity = go.transform.forward * vel;    //根据刚体让子弹离开
@@ -793,38 +793,38 @@ namespace BelvoTix
         public void setData(TankData data, float rate)
         {
             ID = data.ID;
-            Life = (int)((float)data.Life * rate);
-            LifeBase = (int)((float)data.Life * rate);
-            MoveSpeed = (int)((float)data.MoveSpeed * rate);
-            MoveSpeedBase = (int)((float)data.MoveSpeed * rate);
-            ShootSpeed = (int)((float)data.ShootSpeed * rate);
-            ShootSpeedBase = (int)((float)data.ShootSpeed * rate);
-            Power = (int)((float)data.Power * rate);
-            PowerBase = (int)((float)data.Power * rate);
+            Life = (int)(data.Life * rate);
+            LifeBase = (int)(data.Life * rate);
+            MoveSpeed = (int)(data.MoveSpeed * rate);
+            MoveSpeedBase = (int)(data.MoveSpeed * rate);
+            ShootSpeed = (int)(data.ShootSpeed * rate);
+            ShootSpeedBase = (int)(data.ShootSpeed * rate);
+            Power = (int)(data.Power * rate);
+            PowerBase = (int)(data.Power * rate);
             ExplosionRange = (float)data.ExplosionRange * rate;
             ExplosionRangeBase = (float)data.ExplosionRange * rate;
             AttackRange = (float)data.AttackRange * rate;
             AttackRangeBase = (float)data.AttackRange * rate;
             MagneticRange = (float)data.MagneticRange * rate;
             MagneticRangeBase = (float)data.MagneticRange * rate;
-            LifeRecovery = (int)((float)data.LifeRecovery * rate);
-            LifeRecoveryBase = (int)((float)data.LifeRecovery * rate);
+            LifeRecovery = (int)(data.LifeRecovery * rate);
+            LifeRecoveryBase = (int)(data.LifeRecovery * rate);
             ViewSize = (int)((float)data.ViewSize * rate);
             ViewSizeBase = (int)((float)data.ViewSize * rate);
             Vampire = (float)data.Vampire * rate;
             VampireBase = (float)data.Vampire * rate;
-            Armor = (int)((float)data.Armor * rate);
-            ArmorBase = (int)((float)data.Armor * rate);
+            Armor = (int)(data.Armor * rate);
+            ArmorBase = (int)(data.Armor * rate);
             ArmorPenetration = (float)data.ArmorPenetration * rate;
             ArmorPenetrationBase = (float)data.ArmorPenetration * rate;
             ExperienceSpeed = (float)data.ExperienceSpeed * rate;
             ExperienceSpeedBase = (float)data.ExperienceSpeed * rate;
-            CollisionDamage = (int)((float)data.CollisionDamage * rate);
-            CollisionDamageBase = (int)((float)data.CollisionDamage * rate);
-            DodgeChance = (float)data.DodgeChance * rate;
-            DodgeChanceBase = (float)data.DodgeChance * rate;
-            CritChance = (float)data.CritChance * rate;
-            CritChanceBase = (float)data.CritChance * rate;
+            CollisionDamage = (int)(data.CollisionDamage * rate);
+            CollisionDamageBase = (int)(data.CollisionDamage * rate);
+            DodgeChance = data.DodgeChance * rate;
+            DodgeChanceBase = data.DodgeChance * rate;
+            CritChance = data.CritChance * rate;
+            CritChanceBase = data.CritChance * rate;
         }
         /// <summary>
         /// 升级
@@ -1000,7 +1000,7 @@ namespace BelvoTix
                 float distance = Vector3.Distance(randomPostion, transform.position);       //偏移后的位置距离发射者的距离
                 if (distance > AttackRange)
                 {
-                    distance = (float)AttackRange;
+                    distance = AttackRange;
                 }
                 if (distance < MIN_DISTANCE)        //及时射程为0也能打到MIN_DISTANCE这里
                 {

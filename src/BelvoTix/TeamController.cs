@@ -24,7 +24,7 @@ namespace BelvoTix
 
         void Start()
         {
-            tuc = GameObject.Find("UI").GetComponent<TeamUIController>() as TeamUIController;
+            tuc = GameObject.Find("UI").GetComponent<TeamUIController>();
             flags = Resources.LoadAll<Sprite>("Graphics/Flags");
 
             SpawPlayer(1f);

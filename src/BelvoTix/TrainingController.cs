@@ -19,7 +19,7 @@ namespace BelvoTix
             this.character.transform.position = points[0].transform.position;
 
             this.InvokeRepeating("TankCheck", 0, 3f);
-            tuc = GameObject.Find("UI").GetComponent<TrainingUIController>() as TrainingUIController;
+            tuc = GameObject.Find("UI").GetComponent<TrainingUIController>();
         }
         public override Tank SpawPlayer(float rate)
         {
@@ -30,7 +30,7 @@ namespace BelvoTix
             Vector3 birthPos = new Vector3();
 
             GameObject go = Resources.Load<GameObject>(tankData.Prefabs);
-            GameObject clone = Object.Instantiate(go, birthPos, Quaternion.identity) as GameObject;
+            GameObject clone = Object.Instantiate(go, birthPos, Quaternion.identity);
             character = clone;
 
             Tank tank = clone.GetComponent<Tank>();

@@ -113,8 +113,7 @@ public class VerInvitePanel : MonoBehaviour
     {
         if (valInvResponse != null)
         {
-            var result = valInvResponse.Result;
-            if (result)
+            if (valInvResponse.Result)
             {
                 var userData = GlobalManager.getUserData();
                 userData.IsInvitationVerification = (int)BoolenEnum.TRUE;

@@ -634,7 +634,7 @@ namespace BelvoTix
                     if (propDic[propID] > 0)                                              //道具数量大于0
                     {
                         RoyalePropData propData = GameData.getSingleData<RoyalePropData>(propID);      //得到道具类
-                        if (gameObject.tag == "Enemy" && propID == 1)                                           //如果tag == "Enemy" && 道具ID==1为塑料壳
+                        if (gameObject.tag == "Enemy" && propID == Tank.SHELL_PROP_ID)                                           //如果tag == "Enemy" && 道具ID==1为塑料壳
                         {
                             int count = UnityEngine.Random.Range(0, 3);          //额外爆出0塑料壳~2个塑料壳
                             for (int i1 = 0; i1 < count; i1++)

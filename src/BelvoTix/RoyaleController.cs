@@ -244,7 +244,7 @@ namespace BelvoTix
             List<LadderLevelData> lls = GameData.getAllData<LadderLevelData>();
             LadderLevelData ladderData = lls[lls.Count - 1];
 
-            computerAblitityRate = ABILITY_RATE_MIN + ((float)ud.Rank / (float)ladderData.Rank) * 0.84999996f;
+            computerAblitityRate = ABILITY_RATE_MIN + ((float)ud.Rank / (float)ladderData.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
             computerShootAccuracy = 15f - 15f * ((float)ud.Rank / (float)ladderData.Rank);
 
             if (RangerNetwork.room != null)

@@ -637,7 +637,7 @@ namespace BelvoTix
                         if (gameObject.tag == "Enemy" && propID == Tank.SHELL_PROP_ID)                                           //如果tag == "Enemy" && 道具ID==1为塑料壳
                         {
                             int count = UnityEngine.Random.Range(0, 3);          //额外爆出0塑料壳~2个塑料壳
-                            for (int i1 = 0; i1 < count; i1++)
+                            for (int i = 0; i < count; i++)
                             {
                                 Vector2 v2 = UnityEngine.Random.insideUnitCircle * 7;          //在以坦克位置的圆心 半径7范围内随机dirty
                                 Vector3 pos = transform.position + new Vector3(v2.x, 0, v2.y);
@@ -646,7 +646,7 @@ namespace BelvoTix
                         }
                         else
                         {
-                            for (int i2 = 0; i2 < propDic[propID] / propData.DozenCount; i2++)      //根据当前坦克对道具的字典如果大于25（一打）的话，新建一个道具方块（例：3塑料壳，如果3/25=0 不建新方块
+                            for (int i = 0; i < propDic[propID] / propData.DozenCount; i++)      //根据当前坦克对道具的字典如果大于25（一打）的话，新建一个道具方块（例：3塑料壳，如果3/25=0 不建新方块
                             {
                                 Vector2 v2 = UnityEngine.Random.insideUnitCircle * 7;          //在以坦克位置的圆心 半径7范围内随机dirty
                                 Vector3 pos = transform.position + new Vector3(v2.x, 0, v2.y);
@@ -872,9 +872,9 @@ namespace BelvoTix
             if (Level < 20)
             {
                 int levelupExperience = EXPERIENCE_STORE[Level - 1];
-                float v = (float)Experience / levelupExperience;
-                RefreshExperienceBar(new object[] { v });
-                rangerView.RPC("RefreshExperienceBar", CustomTarget.Othter, v);
+                float experienceRate = (float)Experience / levelupExperience;
+                RefreshExperienceBar(new object[] { experienceRate });
+                rangerView.RPC("RefreshExperienceBar", CustomTarget.Othter, experienceRate);
             }
         }
 

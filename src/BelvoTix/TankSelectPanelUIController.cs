@@ -290,10 +290,10 @@ namespace BelvoTix
         /// <param name="direction"></param>
         public void ChangeTank(int direction)
         {
-            int n = currentIndex + direction;
-            updateButtonStatus(n);
+            int newIndex = currentIndex + direction;
+            updateButtonStatus(newIndex);
 
-            currentIndex = n;
+            currentIndex = newIndex;
             UpdateTankState();
 
             playSoundEffect("sound-ui-opera");
@@ -431,9 +431,9 @@ namespace BelvoTix
             {
                 UserData user = GlobalManager.getUserData();
                 user.Heros.ForEach((a) => { a.IsBattle = false; });
-                UserHeroData t = user.Heros.FirstOrDefault(a => a.ID == currentTank.ID);
-                if (t != null)
-                    t.IsBattle = true;
+                UserHeroData hero = user.Heros.FirstOrDefault(a => a.ID == currentTank.ID);
+                if (hero != null)
+                    hero.IsBattle = true;
                 GlobalManager.saveUserData(user);
                 closeSelf();
             }

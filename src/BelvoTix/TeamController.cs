@@ -108,7 +108,7 @@ namespace BelvoTix
             UserData userData = GlobalManager.getUserData();
             List<LadderLevelData> ladderLevelDatas = GameData.getAllData<LadderLevelData>();
             LadderLevelData ladderLevelData = ladderLevelDatas[ladderLevelDatas.Count - 1];
-            float f = ABILITY_RATE_MIN + ((float)userData.Rank / (float)ladderLevelData.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
+            float abilityRate = ABILITY_RATE_MIN + ((float)userData.Rank / (float)ladderLevelData.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
             float shootValue = 15f - (15f * ((float)userData.Rank / (float)ladderLevelData.Rank));
             if (RangerNetwork.room != null)
             {
@@ -135,13 +135,13 @@ namespace BelvoTix
                         Vector3 birthPos = this.GetBirthRandomPos(camp);
 
                         List<EnemyData> enemyDatas = GameData.getAllData<EnemyData>();
-                        int n = MathUtils.GetRandomNumber(0, enemyDatas.Count - 1);
-                        EnemyData enemyData = enemyDatas[n];
+                        int index = MathUtils.GetRandomNumber(0, enemyDatas.Count - 1);
+                        EnemyData enemyData = enemyDatas[index];
 
                         GameObject go = RangerNetwork.InstantiateSceneObject(enemyData.Prefabs, birthPos);
                         Enemy enemy = go.GetComponent<Enemy>();
 
-                        float ability = Random.Range(f - 0.2f, f + 0.2f);
+                        float ability = Random.Range(abilityRate - 0.2f, abilityRate + 0.2f);
                         enemy.setData(enemyData, ability);
                         enemy.shootAccuracy = shootValue;
                         enemy.Camp = camp;
@@ -215,12 +215,12 @@ namespace BelvoTix
                     break;
                 case GameState.Success:
                     {
-                        string s = string.Format(GameData.getText("30"),RangerNetwork.player.GetScore());
-                        TeamSuccessPanel p = tuc.teamSuccessPanel.GetComponent<TeamSuccessPanel>();
-                        p.txtKill.text = s;
+                        string killText = string.Format(GameData.getText("30"),RangerNetwork.player.GetScore());
+                        TeamSuccessPanel successPanel = tuc.teamSuccessPanel.GetComponent<TeamSuccessPanel>();
+                        successPanel.txtKill.text = killText;
                         int goldCount = RangerNetwork.player.GetScore() * 5;
-                        p.txtGoldCount.text = "X" + goldCount.ToString();
-                        p.adGoldCount = goldCount;
+                        successPanel.txtGoldCount.text = "X" + goldCount.ToString();
+                        successPanel.adGoldCount = goldCount;
                         this.Invoke("DelayShowSuccess", 3f);
 
                         GlobalManager.AddAdShowCount();

@@ -279,11 +279,11 @@ namespace BelvoTix
                 EnemyData ed = eds[index];
                 GameObject computerGo = RangerNetwork.InstantiateSceneObject(ed.Prefabs, pos);
 
-                Enemy e = computerGo.GetComponent<Enemy>();
+                Enemy enemy = computerGo.GetComponent<Enemy>();
                 float rate = UnityEngine.Random.Range(computerAblitityRate - 0.2f, computerAblitityRate + 0.2f);
-                e.setData(ed, rate);
-                e.shootAccuracy = computerShootAccuracy;
-                enemys.Add(e);
+                enemy.setData(ed, rate);
+                enemy.shootAccuracy = computerShootAccuracy;
+                enemys.Add(enemy);
             }
         }
 

@@ -132,24 +132,24 @@ namespace BelvoTix
                 Vector3 input = new Vector3(CnControls.CnInputManager.GetAxis("Horizontal"), CnControls.CnInputManager.GetAxis("Vertical"));
                 //移动操作
 
-                Tank app = cb.character.GetComponent<Tank>();
+                Tank tank = cb.character.GetComponent<Tank>();
                 if (input.sqrMagnitude > 0.001)
                 {
-                    app.SenstiveMove(input);
+                    tank.SenstiveMove(input);
 
-                    app.movementImage.gameObject.SetActive(true);
+                    tank.movementImage.gameObject.SetActive(true);
                     //根据方向进行摇杆的缩放 其实只是在基础位置上进行了x方向的增减
-                    app.movementImage.transform.localScale = new Vector2(1 + input.sqrMagnitude / 2, 1);
+                    tank.movementImage.transform.localScale = new Vector2(1 + input.sqrMagnitude / 2, 1);
 
                 }
                 else
                 {
-                    app.movementImage.gameObject.SetActive(false);
+                    tank.movementImage.gameObject.SetActive(false);
 
                     //停止移动的声音
-                    if (app != null && app.audioSource != null)
+                    if (tank != null && tank.audioSource != null)
                     {
-                        app.audioSource.Stop();
+                        tank.audioSource.Stop();
                     }
                 }
             }

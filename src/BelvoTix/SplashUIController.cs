@@ -109,8 +109,8 @@ namespace BelvoTix
 
             if (PlayerPrefs.HasKey(GlobalManager.playerImagePrefKey))
             {
-                var name1 = PlayerPrefs.GetString(GlobalManager.playerImagePrefKey);
-                btnFlag.GetComponent<Image>().sprite = Resources.Load<Sprite>("Graphics/Flags/" + name1);
+                var imageName = PlayerPrefs.GetString(GlobalManager.playerImagePrefKey);
+                btnFlag.GetComponent<Image>().sprite = Resources.Load<Sprite>("Graphics/Flags/" + imageName);
             }
             else
             {

@@ -141,7 +141,7 @@ namespace BelvoTix
 
         private void BombControlHandle()
         {
-            if (!isBomb && timeCache == RoyaleController.ThreeRound_SAFE_RADIUS)
+            if (!isBomb && timeCache == 40)
             {
                 //毒弹来袭 防御值降低
                 TipsUtils.ShowTips(GameData.getText("162"));

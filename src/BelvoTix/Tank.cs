@@ -381,7 +381,7 @@ namespace BelvoTix
         /// <returns></returns>
         public bool IsForwordBack(Vector3 vector)
         {
-            float angle = Mathf.Atan2(vector.x, vector.y) / (Mathf.PI) * m_TurnSpeed + 60;      //摇杆与正上方的夹角(顺时针为正 -  =逆时针)
+            float angle = Mathf.Atan2(vector.x, vector.y) / (Mathf.PI) * 180 + 60;      //摇杆与正上方的夹角(顺时针为正 -  =逆时针)
             Vector2 dir1 = new Vector2(transform.forward.x, transform.forward.z);
             Vector2 dir2 = new Vector2(vector.x, vector.y);
             var res = Vector2.Dot(dir1, dir2);      // 判断夹角是否最小夹角(res = 1时为最小夹角)
@@ -412,7 +412,7 @@ namespace BelvoTix
             //move
             if (IsWalk)
             {
-                float angle = Mathf.Atan2(vector.x, vector.y) / (Mathf.PI) * m_TurnSpeed + 60;
+                float angle = Mathf.Atan2(vector.x, vector.y) / (Mathf.PI) * 180 + 60;
 
                 var last = turrent.transform.forward;
                 float turn = m_TurnSpeed * Time.deltaTime;

@@ -47,13 +47,13 @@ namespace BelvoTix
 			UserHeroData uhd = ud.Heros.FirstOrDefault (a => a.IsBattle == true);
 			TankData td = GlobalManager.ApplyRuneBuff (GameData.getSingleData<TankData> (uhd.ID));
 			Vector3 pos = GetMapRandomPosition ();
-			GameObject obj = RangerNetwork.Instantiate (td.Prefabs, pos);
-			this.character = obj;
-			Tank p = obj.GetComponent<Tank> ();
-			p.setData (td, rate);
+			GameObject tankObj = RangerNetwork.Instantiate (td.Prefabs, pos);
+			this.character = tankObj;
+			Tank tank = tankObj.GetComponent<Tank> ();
+			tank.setData (td, rate);
             Camera.main.GetComponent<Camera>().orthographicSize = (float)td.ViewSize;
-			this.InitCameraFollow (obj.transform);
-			return p;
+			this.InitCameraFollow (tankObj.transform);
+			return tank;
 		}
 			
        
@@ -62,13 +62,13 @@ namespace BelvoTix
 			UserData ud = GlobalManager.getUserData ();
 			UserHeroData uhd = ud.Heros.FirstOrDefault (a => a.IsBattle == true);
 			TankData td = GlobalManager.ApplyRuneBuff (GameData.getSingleData<TankData> (uhd.ID));
-			GameObject obj = RangerNetwork.Instantiate (td.Prefabs, pos);
-			this.character = obj;
-			Tank p = obj.GetComponent<Tank> ();
-			p.setData (td, rate);
+			GameObject tankObj = RangerNetwork.Instantiate (td.Prefabs, pos);
+			this.character = tankObj;
+			Tank tank = tankObj.GetComponent<Tank> ();
+			tank.setData (td, rate);
             Camera.main.GetComponent<Camera>().orthographicSize = (float)td.ViewSize;
-            this.InitCameraFollow (obj.transform);
-			return p;
+            this.InitCameraFollow (tankObj.transform);
+			return tank;
 		}
 
 		public void ChangeTankAbility (Tank _playerModel, float rate)
@@ -101,8 +101,8 @@ namespace BelvoTix
 				List<EnemyData> ed = GameData.getAllData<EnemyData> ();
 				int index = MathUtils.GetRandomNumber (0, ed.Count - 1);
 				EnemyData enemyData = ed [index];
-				GameObject obj = RangerNetwork.InstantiateSceneObject (enemyData.Prefabs, pos);
-				Enemy enemy = obj.GetComponent<Enemy> ();
+				GameObject enemyObj = RangerNetwork.InstantiateSceneObject (enemyData.Prefabs, pos);
+				Enemy enemy = enemyObj.GetComponent<Enemy> ();
 				enemy.setData (enemyData, abilityRate);
 				this.enemys.Add (enemy);
 				return enemy;
@@ -157,8 +157,8 @@ namespace BelvoTix
 		public void AddAllEnemysToStore ()
 		{
 			GameObject [] enemyInScene = GameObject.FindGameObjectsWithTag ("Enemy");
-			foreach (GameObject obj in enemyInScene) {
-				Enemy enemy = obj.GetComponent<Enemy> ();
+			foreach (GameObject enemyObj in enemyInScene) {
+				Enemy enemy = enemyObj.GetComponent<Enemy> ();
 				this.enemys.Add (enemy);
 
 			} 
@@ -239,10 +239,10 @@ namespace BelvoTix
                         {
                             if (rv.gameObject.tag == "Enemy")
                             {
-                                Enemy e = rv.GetComponent<Enemy>();
-                                if (e != null)
+                                Enemy enemy = rv.GetComponent<Enemy>();
+                                if (enemy != null)
                                 {
-                                    list.Add(new TopItem {Name= e.NickName, KillCount = e.KillCount,DeadCount= e.DeadCount,Score = e.TotalScore, Camp=e.Camp,obj= rv.gameObject });
+                                    list.Add(new TopItem {Name= enemy.NickName, KillCount = enemy.KillCount,DeadCount= enemy.DeadCount,Score = enemy.TotalScore, Camp=enemy.Camp,obj= rv.gameObject });
 
                                 }
                             }
@@ -261,17 +261,17 @@ namespace BelvoTix
                     {
                         if (rp.playerObject != null)
                         {
-                            Tank t = rp.playerObject.GetComponent<Tank>();
-                            if (t != null)
+                            Tank tank = rp.playerObject.GetComponent<Tank>();
+                            if (tank != null)
                             {
-                                if (t.rangerView.isMine)
+                                if (tank.rangerView.isMine)
                                 {
-                                    list.Add(new TopItem { Name = t.NickName, KillCount = t.KillCount, DeadCount = t.DeadCount, Score = t.TotalScore, Camp = t.Camp, IsMine = true,obj= rp.playerObject });
+                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp, IsMine = true,obj= rp.playerObject });
 
                                 }
                                 else
                                 {
-                                    list.Add(new TopItem { Name = t.NickName, KillCount = t.KillCount, DeadCount = t.DeadCount, Score = t.TotalScore, Camp = t.Camp ,obj = rp.playerObject });
+                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp ,obj = rp.playerObject });
 
                                 }
                             }

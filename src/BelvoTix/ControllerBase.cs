@@ -242,7 +242,7 @@ namespace BelvoTix
                                 Enemy enemy = rv.GetComponent<Enemy>();
                                 if (enemy != null)
                                 {
-                                    list.Add(new TopItem {Name= enemy.NickName, KillCount = enemy.KillCount,DeadCount= enemy.DeadCount,Score = enemy.TotalScore, Camp=enemy.Camp,obj= rv.gameObject });
+                                    list.Add(new TopItem {Name= enemy.NickName, KillCount = enemy.KillCount,DeadCount= enemy.DeadCount,Score = enemy.TotalScore, Camp=enemy.Camp,PlayerObject= rv.gameObject });
 
                                 }
                             }
@@ -266,12 +266,12 @@ namespace BelvoTix
                             {
                                 if (tank.rangerView.isMine)
                                 {
-                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp, IsMine = true,obj= rp.playerObject });
+                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp, IsMine = true,PlayerObject= rp.playerObject });
 
                                 }
                                 else
                                 {
-                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp ,obj = rp.playerObject });
+                                    list.Add(new TopItem { Name = tank.NickName, KillCount = tank.KillCount, DeadCount = tank.DeadCount, Score = tank.TotalScore, Camp = tank.Camp ,PlayerObject = rp.playerObject });
 
                                 }
                             }

@@ -21,7 +21,7 @@ namespace BelvoTix
         public bool IsMine { get; set; }
         public Camp Camp { get; set; }
         public bool IsMVP { get; set; }
-        public GameObject obj { get; set; }
+        public GameObject PlayerObject { get; set; }
     }
     /// <summary>
     /// 混战模式UI控制器
@@ -136,9 +136,9 @@ namespace BelvoTix
 
             if(playerSortList.Count > 0)
             {
-                if(playerSortList[0].obj != null)
+                if(playerSortList[0].PlayerObject != null)
                 {
-                    beacon.target = playerSortList[0].obj.transform;
+                    beacon.target = playerSortList[0].PlayerObject.transform;
                     beacon.player = Tank.LocalPlayerInstance.transform;
                 }
             }

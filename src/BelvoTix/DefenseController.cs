@@ -33,12 +33,12 @@ namespace BelvoTix
         void Start()
         {
             flags = Resources.LoadAll<Sprite>("Graphics/Flags");
-            Tank t = SpawPlayer(1f);
-            t.onKill += (count) =>
+            Tank tank = SpawPlayer(1f);
+            tank.onKill += (count) =>
             {
                 totalKillCount = count;
             };
-            t.Camp = Camp.Red;
+            tank.Camp = Camp.Red;
             this.SpawPrincess();
             this.duc = GameObject.Find("UI").GetComponent<DefenseUIController>();
             InvokeRepeating("SpawSingleCrate", 40, 40);
@@ -49,13 +49,13 @@ namespace BelvoTix
         {
             List<EnemyData> ed = GameData.getAllData<EnemyData>();
             EnemyData enemyData = ed[0];
-            GameObject obj = RangerNetwork.InstantiateSceneObject(this.princessPerfabs.name, new Vector3(0,0.1f,0));
-            Enemy enemy = obj.GetComponent<Enemy>();
+            GameObject princessObj = RangerNetwork.InstantiateSceneObject(this.princessPerfabs.name, new Vector3(0,0.1f,0));
+            Enemy enemy = princessObj.GetComponent<Enemy>();
             enemy.setData(enemyData, ControllerBase.ABILITY_RATE_MAX);
             enemy.MoveSpeed = BaseMoveSpeed;
             enemy.ShootSpeed = 0;
             enemy.Camp = Camp.Red;
-            princessGameObject = obj;
+            princessGameObject = princessObj;
             enemy.isPrincess = true;
         }
 
@@ -157,16 +157,16 @@ namespace BelvoTix
             if (Time.time - timeCache > generateInterval)
             {
                 Vector3 pos = GetMapRandomPosition();
-                Enemy e = this.SpawSingleComputer(pos, AbilityRateBase+Wave*AbilityRate);
-                if (e != null)
+                Enemy enemy = this.SpawSingleComputer(pos, AbilityRateBase+Wave*AbilityRate);
+                if (enemy != null)
                 {
-                    float a = 15 - Wave;
-                    if (a < 0)
+                    float accuracy = 15 - Wave;
+                    if (accuracy < 0)
                     {
-                        a = 0;
+                        accuracy = 0;
 
                     }
-                    e.shootAccuracy = a;
+                    enemy.shootAccuracy = accuracy;
                 }
                 timeCache = Time.time;
                 generateCount--;
@@ -192,8 +192,8 @@ namespace BelvoTix
             }
             this.enemys.Clear();
             SpawPlayer(1f);
-            Tank t = character.GetComponent<Tank>();
-            t.Camp = Camp.Red;
+            Tank tank = character.GetComponent<Tank>();
+            tank.Camp = Camp.Red;
             this.SpawPrincess();
             this.Invoke("DelayStart", 3);
 

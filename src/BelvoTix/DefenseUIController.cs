@@ -37,19 +37,19 @@ namespace BelvoTix
             if (cb.character)
             {
                 Vector3 dir = new Vector3(CnInputManager.GetAxis("Horizontal"), CnInputManager.GetAxis("Vertical"));
-                Tank t = cb.character.GetComponent<Tank>();
+                Tank tank = cb.character.GetComponent<Tank>();
                 if (dir.sqrMagnitude > 0.001)
                 {
-                    t.SenstiveMove(dir);
-                    t.movementImage.gameObject.SetActive(true);
-                    t.movementImage.transform.localScale = new Vector2(1 + dir.sqrMagnitude / 2, 1);
+                    tank.SenstiveMove(dir);
+                    tank.movementImage.gameObject.SetActive(true);
+                    tank.movementImage.transform.localScale = new Vector2(1 + dir.sqrMagnitude / 2, 1);
                 }
                 else
                 {
-                    t.movementImage.gameObject.SetActive(false);
-                    if (t != null && t.audioSource != null)
+                    tank.movementImage.gameObject.SetActive(false);
+                    if (tank != null && tank.audioSource != null)
                     {
-                        t.audioSource.Stop();
+                        tank.audioSource.Stop();
                     }
                 }
             }

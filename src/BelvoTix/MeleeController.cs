@@ -93,8 +93,8 @@ namespace BelvoTix
                         {
                             Vector3 pos = GetMapRandomPosition();
                             var enemySrc = GameData.getAllData<EnemyData>();
-                            int pic = MathUtils.GetRandomNumber(0, enemySrc.Count - 1);
-                            var src = enemySrc[pic];
+                            int index = MathUtils.GetRandomNumber(0, enemySrc.Count - 1);
+                            var src = enemySrc[index];
                             GameObject chara = RangerNetwork.InstantiateSceneObject(src.Prefabs, pos);
                             var enemy = chara.GetComponent<Enemy>();
                             float offsetRate = UnityEngine.Random.Range(rate - 0.2f, rate + 0.2f);
@@ -217,10 +217,10 @@ namespace BelvoTix
             playerSortList = AddPlayerListSort(playerSortList);
 
             int mineSort = 0;
-            TopItem m = playerSortList.FirstOrDefault(a => a.IsMine);
-            if (m != null)
+            TopItem mineItem = playerSortList.FirstOrDefault(a => a.IsMine);
+            if (mineItem != null)
             {
-                mineSort = m.Sort;
+                mineSort = mineItem.Sort;
             }
             var mvpList = playerSortList.Where(a => a.Sort == 1);
             foreach(var item in mvpList)
@@ -240,7 +240,7 @@ namespace BelvoTix
             {
                 GlobalManager.AddMvpCount();
             }
-            GlobalManager.AddKillCount(m != null ? m.KillCount : 0);
+            GlobalManager.AddKillCount(mineItem != null ? mineItem.KillCount : 0);
             GlobalManager.AddLevelExperience(GRADE_EXPERIENCE);
             GameEndPanel gameEndPanel = muc.gameEndPanel.GetComponent<GameEndPanel>();
             gameEndPanel.txtGoldCount.GetComponent<CountTo>().countTo(gold);
@@ -252,48 +252,48 @@ namespace BelvoTix
 
         public int GetSortGold(int sort)
         {
-            int g = 0;
+            int gold = 0;
             if (sort == 1)
             {
-                g = 50;
+                gold = 50;
             }
             else if (sort == 2)
             {
-                g = 30;
+                gold = 30;
             }
             else if (sort == 3)
             {
-                g = 15;
+                gold = 15;
             }
             else
             {
-                g = 5;
+                gold = 5;
             }
-            return g;
+            return gold;
         }
         public int GetSortRank(int sort)
         {
-            int s = 0;
+            int star = 0;
             if (sort == 1)
             {
-                s = 1;
+                star = 1;
             }
             else if (sort == 2)
             {
-                s = 1;
+                star = 1;
             }
             else if (sort == 3)
             {
-                s = 0;
+                star = 0;
             }
             else if (sort == 4)
             {
-                s = 0;
+                star = 0;
             }else
             {
-                s = -1;
+                star = -1;
             }
-            return s;
+            return star;
         }
 
 

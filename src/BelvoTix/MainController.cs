@@ -26,9 +26,9 @@ namespace BelvoTix
             UserHeroData userHero = userData.Heros.FirstOrDefault(a => a.IsBattle == true);
             TankData tankData = GameData.getSingleData<TankData>(userHero.ID);
             var pre = Resources.Load<GameObject>(tankData.Prefabs);
-            var obj = GameObject.Instantiate(pre);
-            obj.GetComponent<RangerTransformView>().enabled = false;
-            character = obj;
+            var tankObj = GameObject.Instantiate(pre);
+            tankObj.GetComponent<RangerTransformView>().enabled = false;
+            character = tankObj;
             Tank tank = character.GetComponent<Tank>();
             tank.setData(tankData, 1f);
             tank.MoveSpeed = 350;

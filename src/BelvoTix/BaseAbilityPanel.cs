@@ -59,14 +59,14 @@ namespace BelvoTix
             {
                 //获取随机属性
                 Tank tank = cb.character.GetComponent<Tank>();
-                List<KeyValuePair<int, int>> list1 = tank.baseAbilityDic.Where(a => a.Value != 3).ToList();
+                List<KeyValuePair<int, int>> candidates = tank.baseAbilityDic.Where(a => a.Value != 3).ToList();
                 //3个随机结果
-                for (int i = 0; i < 3 && list1.Count > 0; i++)
+                for (int i = 0; i < 3 && candidates.Count > 0; i++)
                 {
-                    int n = UnityEngine.Random.Range(0, list1.Count);
-                    list.Add(list1[n].Key);
+                    int index = UnityEngine.Random.Range(0, candidates.Count);
+                    list.Add(candidates[index].Key);
                     //去除相应结果
-                    list1.Remove(list1[n]);
+                    candidates.Remove(candidates[index]);
                 }
             }
             //加载按钮

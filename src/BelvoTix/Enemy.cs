@@ -303,13 +303,13 @@ namespace BelvoTix
                 }
 
                     var targets = Physics.OverlapSphere(transform.position, MagneticRange);
-                    foreach (var enemy in targets)
+                    foreach (var hit in targets)
                     {
-                        if (enemy.tag.Equals("ExperienceCube")
-                             || enemy.tag.Equals("Prop")
+                        if (hit.tag.Equals("ExperienceCube")
+                             || hit.tag.Equals("Prop")
                              )
                         {
-                            PropMoveHandle handle = enemy.GetComponent<PropMoveHandle>();
+                            PropMoveHandle handle = hit.GetComponent<PropMoveHandle>();
                             if (handle.target == null)
                             {
                                 handle.target = base.gameObject;
@@ -543,8 +543,8 @@ namespace BelvoTix
                 if (GlobalManager.modeCategory == ModeCategory.Team
                     || GlobalManager.modeCategory == ModeCategory.Defense)
                 {
-                    var tankGo = tank.GetComponent<Tank>();
-                    if (tankGo.Camp == this.Camp)
+                    var otherTank = tank.GetComponent<Tank>();
+                    if (otherTank.Camp == this.Camp)
                     {
                         continue;
                     }
@@ -566,8 +566,8 @@ namespace BelvoTix
                 if (GlobalManager.modeCategory == ModeCategory.Team
                     || GlobalManager.modeCategory == ModeCategory.Defense)
                 {
-                    var tankGo = enemy.GetComponent<Tank>();
-                    if (tankGo.Camp == this.Camp)
+                    var otherTank = enemy.GetComponent<Tank>();
+                    if (otherTank.Camp == this.Camp)
                     {
                         continue;
                     }
@@ -587,15 +587,15 @@ namespace BelvoTix
                 {
                     if (tNum > 0)
                     {
-                        int num = MathUtils.GetRandomNumber(0, tNum - 1);
-                        this.target = tList[num].Target;
+                        int index = MathUtils.GetRandomNumber(0, tNum - 1);
+                        this.target = tList[index].Target;
                         return;
                     }
                 }
                 if (eNum > 0)
                 {
-                    int num = MathUtils.GetRandomNumber(0, eNum - 1);
-                    this.target = tList[tNum + num].Target;
+                    int index = MathUtils.GetRandomNumber(0, eNum - 1);
+                    this.target = tList[tNum + index].Target;
                 }
             }
         }

@@ -134,8 +134,7 @@ namespace BelvoTix
                 //瞄准方向
                 Vector2 pointCricle = eventData.position - new Vector2(beginPoint.x, beginPoint.y);
 
-                GameObject character = cb.character;
-                if (character)
+                if (cb.character)
                 {
                     if (tankModel == null) tankModel = cb.character.GetComponent<Tank>();
                     if (tankModel != null)
@@ -161,8 +160,7 @@ namespace BelvoTix
             //目标同步
             if (targetMark != null)
             {
-                GameObject character = cb.character;
-                if (character)
+                if (cb.character)
                 {
                     if (tankModel == null) tankModel = cb.character.GetComponent<Tank>();
                     if (tankModel != null)

@@ -633,11 +633,11 @@ namespace BelvoTix
             this.CollisionDamage = (int)(data.CollisionDamage * rate);
             this.CollisionDamageBase = (int)(data.CollisionDamage * rate);
        
-            this.DodgeChance = (float)data.DodgeChance * rate;
-            this.DodgeChanceBase = (float)data.DodgeChance * rate;
+            this.DodgeChance = data.DodgeChance * rate;
+            this.DodgeChanceBase = data.DodgeChance * rate;
 
-            this.CritChance = (float)data.CritChance * rate;
-            this.CritChanceBase = (float)data.CritChance * rate;
+            this.CritChance = data.CritChance * rate;
+            this.CritChanceBase = data.CritChance * rate;
 
             this.abilityRate = rate;
         }

@@ -51,8 +51,8 @@ namespace BelvoTix
                 RangerNetwork.InstantiateSceneObject("RangerNetManager", Vector3.zero);
                 Invoke("SpawComputer", 1.0f);
                 Invoke("SpawExperienceCubes",2.0f);
-                InvokeRepeating("SceneExperienceCubeHande",5.0f,1.0f);
-                InvokeRepeating("SpawSingleCrate", 20.0f, 20.0f);
+                InvokeRepeating("SceneExperienceCubeHande",5.0f,CUBE_SPAW_TIME);
+                InvokeRepeating("SpawSingleCrate", 20.0f, CRATE_SPAW_TIME);
             }
             RangerNetwork.JoinBattleScene();
         }
@@ -81,7 +81,7 @@ namespace BelvoTix
             var ladderLevels = GameData.getAllData<LadderLevelData>();
             LadderLevelData ladderLevel = ladderLevels[ladderLevels.Count - 1];
             float rate= ABILITY_RATE_MIN + ((float)userData.Rank / (float)ladderLevel.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
-            float accuracy = 15.0f - 15.0f * ((float)userData.Rank / (float)ladderLevel.Rank);
+            float accuracy = Enemy.MAX_SHOOT_ACCURACY - Enemy.MAX_SHOOT_ACCURACY * ((float)userData.Rank / (float)ladderLevel.Rank);
             if (RangerNetwork.room != null)
             {
                 int needAddCount = maxPlayerCount - RangerNetwork.room.PlayerCount;
@@ -155,7 +155,7 @@ namespace BelvoTix
                         string killText = string.Format(GameData.getText("30"), ScoreExtensions.GetScore(RangerNetwork.player));
                         FailurePanel failurePanel = muc.failurePanel.GetComponent<FailurePanel>();
                         failurePanel.txtKill.text = killText;
-                        int gold = ScoreExtensions.GetScore(RangerNetwork.player) * 5;
+                        int gold = ScoreExtensions.GetScore(RangerNetwork.player) * GOLD_PER_ONE_KILL;
                         failurePanel.txtGoldCount.text = "X" + gold.ToString();
                         failurePanel.adGoldCount = gold;
                         failurePanel.txtExpCount.text = "X" + 10.ToString();
@@ -175,7 +175,7 @@ namespace BelvoTix
                         string killText = string.Format(GameData.getText("30"), ScoreExtensions.GetScore(RangerNetwork.player));
                         SuccessPanel successPanel = muc.suceessPanel.GetComponent<SuccessPanel>();
                         successPanel.txtKill.text = killText;
-                        int gold = ScoreExtensions.GetScore(RangerNetwork.player) * 5;
+                        int gold = ScoreExtensions.GetScore(RangerNetwork.player) * GOLD_PER_ONE_KILL;
                         successPanel.txtGoldCount.text = "X" + gold.ToString();
                         successPanel.adGoldCount = gold;
                         successPanel.txtExpCount.text = "X" + GRADE_EXPERIENCE.ToString();

@@ -160,10 +160,10 @@ namespace BelvoTix
                 Enemy enemy = this.SpawSingleComputer(pos, AbilityRateBase+Wave*AbilityRate);
                 if (enemy != null)
                 {
-                    float accuracy = 15 - Wave;
-                    if (accuracy < 0)
+                    float accuracy = Enemy.MAX_SHOOT_ACCURACY - Wave;
+                    if (accuracy < Enemy.MIN_SHOOT_ACCURACY)
                     {
-                        accuracy = 0;
+                        accuracy = Enemy.MIN_SHOOT_ACCURACY;
 
                     }
                     enemy.shootAccuracy = accuracy;

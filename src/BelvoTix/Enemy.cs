@@ -154,7 +154,7 @@ namespace BelvoTix
         {
             if (rangerView != null && rangerView.isMine)
             {
-                this.AddRoyaleProp(1, 5);
+                this.AddRoyaleProp(SHELL_PROP_ID, 5);
             }
         }
 
@@ -219,9 +219,9 @@ namespace BelvoTix
                             {
                                 fireDistance = AttackRange;
                             }
-                            if (fireDistance < 5)
+                            if (fireDistance < MIN_DISTANCE)
                             {
-                                fireDistance = 5;
+                                fireDistance = MIN_DISTANCE;
                             }
                             if (distance <= this.shootAccuracy)
                             {
@@ -241,7 +241,7 @@ namespace BelvoTix
                             this.Fire(fireDistance, delayTime);
                             if (GlobalManager.modeCategory == ModeCategory.Royale)
                             {                              
-                                this.UseProp(1);
+                                this.UseProp(SHELL_PROP_ID);
                             }
                         }
                     }
@@ -266,7 +266,7 @@ namespace BelvoTix
                     this.moveEnemy();
                 }
 
-                if (Time.time > searchBackupTime + 2)
+                if (Time.time > searchBackupTime + SEARCHINTERVAL)
                 {
                     var needSearchEnemy = false;
                     RoyaleController royaleCtrl = this.cb as RoyaleController;
@@ -429,7 +429,7 @@ namespace BelvoTix
 
             if (this.rangerView != null && this.rangerView.isMine)
             {
-                this.TotalScore -= 80;
+                this.TotalScore -= TANK_DEAD_EXPERIENCE;
                 if (this.TotalScore < 0)
                 {
                     this.TotalScore = 0;

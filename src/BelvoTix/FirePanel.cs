@@ -100,7 +100,7 @@ namespace BelvoTix
                         tankModel.Fire(fireRate,expandTime);
                         if(GlobalManager.modeCategory == ModeCategory.Royale)
                         {
-                            tankModel.UseProp(1);
+                            tankModel.UseProp(Tank.SHELL_PROP_ID);
                         }
                     } 
                     //滑动块归位
@@ -143,7 +143,7 @@ namespace BelvoTix
                         b = SLIDE_MAX - k * tankModel.AttackRange;
                         float fireRate = GetFireRate(beginPoint, eventData.position, tankModel);
                         //炮筒朝向
-                        float angle = Mathf.Atan2(pointCricle.x, pointCricle.y) * 180f / 3.1415927f + 60f;
+                        float angle = Mathf.Atan2(pointCricle.x, pointCricle.y) * 180f / Mathf.PI + 60f;
                         tankModel.turrent.transform.rotation = Quaternion.AngleAxis(angle, new Vector3(0, 1, 0));
                         //坦克气力条
                         tankModel.slider.value = k * fireRate + b;

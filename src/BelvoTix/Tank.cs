@@ -471,7 +471,7 @@ namespace BelvoTix
             bullet.power = Power;
             bullet.parentObj = gameObject;
             bullet.explosionRange = ExplosionRange;
-            float vel = MathUtils.GetVelocity(disRate, shootAngle, 25f, 0f);           //计算出初速度
+            float vel = MathUtils.GetVelocity(disRate, shootAngle, Bullet.GRAVITY, 0f);           //计算出初速度
             Rigidbody bulletrigidbody = go.GetComponent<Rigidbody>();   //根据游戏对象得到刚体
             bulletrigidbody.velocity = go.transform.forward * vel;    //根据刚体让子弹离开
             Physics.IgnoreCollision(go.GetComponent<Collider>(), GetComponentInChildren<Collider>(), true);//让子弹和发射者不发生碰撞
@@ -542,7 +542,7 @@ namespace BelvoTix
 
             if (rangerView != null && rangerView.isMine)
             {
-                TotalScore -= 80;
+                TotalScore -= TANK_DEAD_EXPERIENCE;
                 if (TotalScore < 0)
                 {
                     TotalScore = 0;

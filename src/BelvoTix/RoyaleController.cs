@@ -245,7 +245,7 @@ namespace BelvoTix
             LadderLevelData ladderData = lls[lls.Count - 1];
 
             computerAblitityRate = ABILITY_RATE_MIN + ((float)ud.Rank / (float)ladderData.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
-            computerShootAccuracy = 15f - 15f * ((float)ud.Rank / (float)ladderData.Rank);
+            computerShootAccuracy = Enemy.MAX_SHOOT_ACCURACY - Enemy.MAX_SHOOT_ACCURACY * ((float)ud.Rank / (float)ladderData.Rank);
 
             if (RangerNetwork.room != null)
             {
@@ -561,7 +561,7 @@ namespace BelvoTix
             {
                 gold += 5;
             }
-            gold += totalKillCount * 5;
+            gold += totalKillCount * GOLD_PER_ONE_KILL;
             return gold;
         }
 

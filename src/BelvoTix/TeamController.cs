@@ -40,8 +40,8 @@ namespace BelvoTix
                 Invoke("SpawComputer", 1);
                 Invoke("SpawExperienceCubes", 2);//生成经验箱
 				Invoke("SpawResourcePoints",3);//生成资源点
-                InvokeRepeating("SceneExperienceCubeHande", 5, 1);
-                InvokeRepeating("SpawSingleCrate", 20, 20);
+                InvokeRepeating("SceneExperienceCubeHande", 5, CUBE_SPAW_TIME);
+                InvokeRepeating("SpawSingleCrate", 20, CRATE_SPAW_TIME);
             }
             RangerNetwork.JoinBattleScene();
         }
@@ -109,7 +109,7 @@ namespace BelvoTix
             List<LadderLevelData> ladderLevelDatas = GameData.getAllData<LadderLevelData>();
             LadderLevelData ladderLevelData = ladderLevelDatas[ladderLevelDatas.Count - 1];
             float abilityRate = ABILITY_RATE_MIN + ((float)userData.Rank / (float)ladderLevelData.Rank) * (ABILITY_RATE_MAX - ABILITY_RATE_MIN);
-            float shootValue = 15f - (15f * ((float)userData.Rank / (float)ladderLevelData.Rank));
+            float shootValue = Enemy.MAX_SHOOT_ACCURACY - (Enemy.MAX_SHOOT_ACCURACY * ((float)userData.Rank / (float)ladderLevelData.Rank));
             if (RangerNetwork.room != null)
             {
                 int computerCount = maxPlayerCount - RangerNetwork.room.PlayerCount;
@@ -218,7 +218,7 @@ namespace BelvoTix
                         string killText = string.Format(GameData.getText("30"),RangerNetwork.player.GetScore());
                         TeamSuccessPanel successPanel = tuc.teamSuccessPanel.GetComponent<TeamSuccessPanel>();
                         successPanel.txtKill.text = killText;
-                        int goldCount = RangerNetwork.player.GetScore() * 5;
+                        int goldCount = RangerNetwork.player.GetScore() * GOLD_PER_ONE_KILL;
                         successPanel.txtGoldCount.text = "X" + goldCount.ToString();
                         successPanel.adGoldCount = goldCount;
                         this.Invoke("DelayShowSuccess", 3f);

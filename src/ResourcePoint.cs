@@ -120,7 +120,7 @@ public class ResourcePoint : RangerMonoBehaviour {
                         if (Time.time - occupier.ProcessTime >= PROCESS_TIME && occupier.Tank != null && occupier.Tank.Camp != camp)
                         {
                             OccupiedRPC(new object[] { occupier.Tank.Camp });
-                            rangerView.RPC("OccupiedRPC", CustomTarget.Othter, new object[] { occupier.Tank.Camp });
+                            rangerView.RPC("OccupiedRPC", CustomTarget.Others, new object[] { occupier.Tank.Camp });
                             break;
                         }
                     }

@@ -148,7 +148,7 @@ namespace BelvoTix
 				e.rangerView.RPC ("setNameRPC", CustomTarget.All, e.nicName.text,e.ImageName);
                 if (GlobalManager.modeCategory == ModeCategory.Team)
                 {
-                    e.rangerView.RPC("SetCamp", CustomTarget.Othter,e.Camp);
+                    e.rangerView.RPC("SetCamp", CustomTarget.Others,e.Camp);
                 }
 
             }

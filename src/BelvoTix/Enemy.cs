@@ -87,39 +87,39 @@ namespace BelvoTix
                 int ktIndex = MathUtils.GetRandomNumber(1, 10);
                 string name = NameUtils.getRandomChineseName(flagName);
                 SetNameRPC(new System.Object[] { name, flagName });
-                rangerView.RPC("SetNameRPC", CustomTarget.Othter, new System.Object[] { name, flagName });
+                rangerView.RPC("SetNameRPC", CustomTarget.Others, new System.Object[] { name, flagName });
 
                 SetProperty();
                 
                 if (GlobalManager.modeCategory == ModeCategory.Team)
                 {
                     SetCamp(new System.Object[] { this.Camp });
-                    this.rangerView.RPC("SetCamp", CustomTarget.Othter, new System.Object[] { this.Camp });
+                    this.rangerView.RPC("SetCamp", CustomTarget.Others, new System.Object[] { this.Camp });
                 }
                 else if(ktIndex>8)
                 {
                     int skinId = MathUtils.GetRandomNumber(1, 9);
                     SetSkin(new System.Object[] { skinId });
-                    rangerView.RPC("SetSkin", CustomTarget.Othter, new System.Object[] { skinId });
+                    rangerView.RPC("SetSkin", CustomTarget.Others, new System.Object[] { skinId });
                 }
                 else
                 {
                     int skinId = MathUtils.GetRandomNumber(1, 6);
                     SetSkin(new System.Object[] { skinId });
-                    rangerView.RPC("SetSkin", CustomTarget.Othter, new System.Object[] { skinId });
+                    rangerView.RPC("SetSkin", CustomTarget.Others, new System.Object[] { skinId });
                 }
 
                 if (ktIndex > 8&& !isPrincess && GlobalManager.modeCategory != ModeCategory.Royale)
                 {
                     int decorationIndex = MathUtils.GetRandomNumber(1, 19);
                     SetDecoration(new System.Object[] { decorationIndex });
-                    rangerView.RPC("SetDecoration", CustomTarget.Othter, new System.Object[] { decorationIndex });
+                    rangerView.RPC("SetDecoration", CustomTarget.Others, new System.Object[] { decorationIndex });
                 }
 
                 if (GlobalManager.modeCategory == ModeCategory.Royale)
                 {
                     SetDecoration(new System.Object[] { 7 });
-                    rangerView.RPC("SetDecoration", CustomTarget.Othter, new System.Object[] { 7 });
+                    rangerView.RPC("SetDecoration", CustomTarget.Others, new System.Object[] { 7 });
                 }
 
                 GetComponent<TankHealth>().m_StartingHealth = LifeBase;
@@ -169,7 +169,7 @@ namespace BelvoTix
 
         public void SetProperty()
         {
-            this.rangerView.RPC("SetPropertyRPC", CustomTarget.Othter, new System.Object[] { this.ID, this.abilityRate});
+            this.rangerView.RPC("SetPropertyRPC", CustomTarget.Others, new System.Object[] { this.ID, this.abilityRate});
         }
 
         [RunRPC]
@@ -337,7 +337,7 @@ namespace BelvoTix
                         {
                             var decorationIndex = MathUtils.GetRandomNumber(1, 19);
                             SetDecoration(new System.Object[] { decorationIndex });
-                            rangerView.RPC("SetDecoration", CustomTarget.Othter, new System.Object[] { decorationIndex });
+                            rangerView.RPC("SetDecoration", CustomTarget.Others, new System.Object[] { decorationIndex });
 
                         }
 
@@ -414,7 +414,7 @@ namespace BelvoTix
                 return;
             }
             this.RPCEnemyDead(new object[] {attackName, tartgetName, killCategory});
-            rangerView.RPC("RPCEnemyDead", CustomTarget.Othter, new object[] { attackName, tartgetName, killCategory });
+            rangerView.RPC("RPCEnemyDead", CustomTarget.Others, new object[] { attackName, tartgetName, killCategory });
         }
 
         [RunRPC]
@@ -520,7 +520,7 @@ namespace BelvoTix
             {
                       RangerNet.SVector3.VToSV(point), currentDecorationID
             });
-            rangerView.RPC("ResetPlayerRPC", CustomTarget.Othter, new System.Object[]
+            rangerView.RPC("ResetPlayerRPC", CustomTarget.Others, new System.Object[]
             {
                         RangerNet.SVector3.VToSV(point), currentDecorationID
             });
@@ -669,7 +669,7 @@ namespace BelvoTix
                 levelUpType = 1;
             }
                           
-            this.rangerView.RPC("LevelUpRPC", CustomTarget.Othter, new object[] { levelUpType, levelUpId});
+            this.rangerView.RPC("LevelUpRPC", CustomTarget.Others, new object[] { levelUpType, levelUpId});
         }
 
         [RunRPC]

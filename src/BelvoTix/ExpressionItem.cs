@@ -22,7 +22,7 @@ namespace BelvoTix
                 if (playerTank != null)
                 {
                     playerTank.ShowExpressionRPC(new object[] { expr.name });
-                    playerTank.rangerView.RPC("ShowExpressionRPC", RangerNet.CustomTarget.Othter, expr.name);
+                    playerTank.rangerView.RPC("ShowExpressionRPC", RangerNet.CustomTarget.Others, expr.name);
                 }
             }
             transform.parent.parent.gameObject.SetActive(false);

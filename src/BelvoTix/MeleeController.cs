@@ -124,7 +124,7 @@ namespace BelvoTix
                     {
                         tank.SetDecoration(new object[] { tank.currentDecorationID });
                     }
-                    tank.rangerView.RPC("ResetPlayerRPC", CustomTarget.Othter, new object[] { pos.VToSV(), tank.currentDecorationID });
+                    tank.rangerView.RPC("ResetPlayerRPC", CustomTarget.Others, new object[] { pos.VToSV(), tank.currentDecorationID });
                 }
                 character.transform.position = pos;
                 character.SetActive(true);

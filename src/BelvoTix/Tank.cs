@@ -118,22 +118,22 @@ namespace BelvoTix
                     if (userHeroData.CurrentColorID > 0 && GlobalManager.modeCategory != ModeCategory.Team)                 //如果不是团队模式，则添加颜色
                     {
                         SetSkin(new object[] { userHeroData.CurrentColorID });
-                        rangerView.RPC("SetSkin", CustomTarget.Othter, userHeroData.CurrentColorID);
+                        rangerView.RPC("SetSkin", CustomTarget.Others, userHeroData.CurrentColorID);
                     }
                     if (GlobalManager.modeCategory == ModeCategory.Royale)                                                  //如果是大逃杀模式 则设置默认装饰
                     {
                         SetDecoration(new object[] { 7 });       //默认装饰
-                        rangerView.RPC("SetDecoration", CustomTarget.Othter, 7);
+                        rangerView.RPC("SetDecoration", CustomTarget.Others, 7);
                     }
                     else if (userHeroData.CurrentDecorationID>0)                                                          //如果不是大逃杀模式 则添加装饰
                     {
                         SetDecoration(new object[] { userHeroData.CurrentDecorationID });
-                        rangerView.RPC("SetDecoration", CustomTarget.Othter, userHeroData.CurrentDecorationID);
+                        rangerView.RPC("SetDecoration", CustomTarget.Others, userHeroData.CurrentDecorationID);
                     }
                     if (GlobalManager.modeCategory == ModeCategory.Team)                                                            //如果是团队模式 则添加阵营
                     {
                         SetCamp(new object[] { Camp });
-                        rangerView.RPC("SetCamp", CustomTarget.Othter, Camp);
+                        rangerView.RPC("SetCamp", CustomTarget.Others, Camp);
                     }
 
 
@@ -144,8 +144,8 @@ namespace BelvoTix
                     }
 
                     SetNameRPC(new object[] { userData.Name, imageName });
-                    rangerView.RPC("SetNameRPC", CustomTarget.Othter, userData.Name, imageName);
-                    rangerView.RPC("SetLifeRPC", CustomTarget.Othter, Life, LifeBase);
+                    rangerView.RPC("SetNameRPC", CustomTarget.Others, userData.Name, imageName);
+                    rangerView.RPC("SetLifeRPC", CustomTarget.Others, Life, LifeBase);
                 }
                 LocalPlayerInstance = gameObject;
                 #region 创建本地玩家就绪游戏技能
@@ -362,7 +362,7 @@ namespace BelvoTix
                         if (userHeroData != null&&userHeroData.CurrentDecorationID>0)
                         {
                             SetDecoration(new object[] { userHeroData.CurrentDecorationID });
-                            rangerView.RPC("SetDecoration", CustomTarget.Othter,  userHeroData.CurrentDecorationID);
+                            rangerView.RPC("SetDecoration", CustomTarget.Others,  userHeroData.CurrentDecorationID);
                         }
                     }
                     isLand = true;
@@ -444,7 +444,7 @@ namespace BelvoTix
         public void Fire(float disRate, float timeRate)                //disRate (炮弹飞行距离 比率) timeRate(炮弹最高 比率)
         {
             RPCFire(new object[] { disRate, timeRate, SVector3.VToSV(turrent.transform.forward) });
-            rangerView.RPC("RPCFire", CustomTarget.Othter, disRate, timeRate, SVector3.VToSV(turrent.transform.forward));
+            rangerView.RPC("RPCFire", CustomTarget.Others, disRate, timeRate, SVector3.VToSV(turrent.transform.forward));
             if (SuppressionCount > 0)                    //如果炮火压制数量大于0的话  开始记录炮火数量和目标位置
             {
                 suppressionCurrentCount = SuppressionCount;
@@ -530,7 +530,7 @@ namespace BelvoTix
         public override void Dead(string attackName, string tartgetName, KillCategory killCategory)    //死亡RPC
         {
             RPCDead(new object[] { attackName, tartgetName, killCategory });
-            rangerView.RPC("RPCDead", CustomTarget.Othter, attackName, tartgetName, killCategory);
+            rangerView.RPC("RPCDead", CustomTarget.Others, attackName, tartgetName, killCategory);
         }
         [RunRPC]
         public void RPCDead(object[] param)       //角色死亡
@@ -741,7 +741,7 @@ namespace BelvoTix
                         {
                             tank.TakeDamage(CollisionDamage, unit);
                             tank.GetCollisionHurt(new object[] { SVector3.VToSV(er) });//RPC
-                            tank.rangerView.RPC("GetCollisionHurt", CustomTarget.Othter, SVector3.VToSV(er));
+                            tank.rangerView.RPC("GetCollisionHurt", CustomTarget.Others, SVector3.VToSV(er));
                         }
                     }
                 }
@@ -850,7 +850,7 @@ namespace BelvoTix
                 }
             }
             RefreshLevelText(new object[] { Level });
-            rangerView.RPC("RefreshLevelText", CustomTarget.Othter, Level);
+            rangerView.RPC("RefreshLevelText", CustomTarget.Others, Level);
 
         }
 
@@ -874,7 +874,7 @@ namespace BelvoTix
                 int levelupExperience = EXPERIENCE_STORE[Level - 1];
                 float experienceRate = (float)Experience / levelupExperience;
                 RefreshExperienceBar(new object[] { experienceRate });
-                rangerView.RPC("RefreshExperienceBar", CustomTarget.Othter, experienceRate);
+                rangerView.RPC("RefreshExperienceBar", CustomTarget.Others, experienceRate);
             }
         }
 
@@ -1009,7 +1009,7 @@ namespace BelvoTix
                 Vector3 forword = randomPostion - transform.position;                       //偏移后的位置与发射者的向量
                 SVector3 sv3 = SVector3.VToSV(forword);
                 RPCFire(new object[] { distance, 0.5f, sv3 });
-                rangerView.RPC("RPCFire", CustomTarget.Othter, distance, 0.5f, sv3);   //远程调用
+                rangerView.RPC("RPCFire", CustomTarget.Others, distance, 0.5f, sv3);   //远程调用
                 suppressionCurrentCount--;
                 suppressionFireTime = Time.time;
             }

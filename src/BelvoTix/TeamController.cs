@@ -180,7 +180,7 @@ namespace BelvoTix
                 }
 
 				birthPos = this.GetBirthRandomPos(player.Camp);
-                player.rangerView.RPC("ResetPlayerRPC", CustomTarget.Othter, SVector3.VToSV(birthPos), currentHero.CurrentDecorationID);
+                player.rangerView.RPC("ResetPlayerRPC", CustomTarget.Others, SVector3.VToSV(birthPos), currentHero.CurrentDecorationID);
             }
 			character.transform.position = birthPos;
             character.SetActive(true);

@@ -271,7 +271,7 @@ namespace BelvoTix
 										}
 								}
 						} else {
-								rangerView.RPC ("AddLifeRPC", CustomTarget.Othter, new object[] {
+								rangerView.RPC ("AddLifeRPC", CustomTarget.Others, new object[] {
 										-hurt
 								});
 						}
@@ -403,7 +403,7 @@ namespace BelvoTix
 				public void addBuff (Buff buff)
 				{
 						addLocalBuff (buff);
-						rangerView.RPC ("addBuffRPC", CustomTarget.Othter, new object[] {
+						rangerView.RPC ("addBuffRPC", CustomTarget.Others, new object[] {
 								buff.ToStuct ()
 						});
 				}
@@ -502,7 +502,7 @@ namespace BelvoTix
 						AddLifeRPC (new object[] {
 								value
 						});
-						rangerView.RPC ("AddLifeRPC", CustomTarget.Othter, new object[] {
+						rangerView.RPC ("AddLifeRPC", CustomTarget.Others, new object[] {
 								value
 						});
 				}

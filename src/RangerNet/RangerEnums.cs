@@ -6,7 +6,6 @@ namespace RangerNet
 {
     public enum CustomTarget
     {
-        Othter = 0,
         Others = 0,
         All = 1
     }

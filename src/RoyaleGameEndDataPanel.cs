@@ -37,7 +37,7 @@ public class RoyaleGameEndDataPanel : MonoBehaviourBase
 
         btnCancel.transform.GetComponentInChildren<Text>().text = GameData.getText("118");
         btnAgain.transform.GetComponentInChildren<Text>().text = GameData.getText("119");
-        if (GlobalManager.CustomRoomEvent != CustomRoomEvent.创建战斗)
+        if (GlobalManager.CustomRoomEvent != CustomRoomEvent.Battle)
         {
             btnAgain.gameObject.SetActive(false);
         }

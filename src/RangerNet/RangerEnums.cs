@@ -51,8 +51,7 @@ namespace RangerNet
         None,
         Create,
         Join,
-        Battle,
-        创建战斗 = Battle
+        Battle
     }
 
     public enum RangerMesageEvent

@@ -86,15 +86,23 @@ public class WebApi
             {
                 return;
             }
-            HttpListenerRequest request = context.Request;
-            string path = request.Url.AbsolutePath.Substring("/api/".Length);
-            string query = request.HttpMethod == "POST" ? new StreamReader(request.InputStream).ReadToEnd() : request.Url.Query.TrimStart('?');
-            string json = signedFields.ContainsKey(path) ? Answer(path, Parse(query)) : null;
-            byte[] body = Encoding.UTF8.GetBytes(json ?? string.Empty);
-            context.Response.StatusCode = json == null ? 404 : 200;
-            context.Response.ContentType = "application/json";
-            context.Response.OutputStream.Write(body, 0, body.Length);
-            context.Response.Close();
+            // One phone's dropped connection ends only its own request.
+            try
+            {
+                HttpListenerRequest request = context.Request;
+                string path = request.Url.AbsolutePath.Substring("/api/".Length);
+                string query = request.HttpMethod == "POST" ? new StreamReader(request.InputStream).ReadToEnd() : request.Url.Query.TrimStart('?');
+                string json = signedFields.ContainsKey(path) ? Answer(path, Parse(query)) : null;
+                byte[] body = Encoding.UTF8.GetBytes(json ?? string.Empty);
+                context.Response.StatusCode = json == null ? 404 : 200;
+                context.Response.ContentType = "application/json";
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine(e);
+            }
         }
     }
 

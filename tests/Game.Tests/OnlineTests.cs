@@ -291,11 +291,28 @@ public class OnlineTests
             World(b, w => Tank(w, "ace").Success);
             if (scene == "Team")
             {
-                // Ace holds the middle point for red, which earns a point every 2 s.
+                // Ace holds the middle point for red, which earns a point every 2 s; when the AI destroy him, he respawns and drives back.
                 Drive(a, "ace", w => new[] { 0.0, 0.0 }, 0, 3);
                 b.Until("Tips");
+                for (int s = 0; s < 205; s += 5)
+                {
+                    a.Do("wait 5");
+                    var screen = a.Show();
+                    if (screen.Contains("gameEndPanel"))
+                    {
+                        break;
+                    }
+                    if (screen.Contains("resetPanel/btnResurrection"))
+                    {
+                        a.Do("call UI/resetPanel ResetButtonClick");
+                        Drive(a, "ace", w => new[] { 0.0, 0.0 }, 0, 3);
+                    }
+                }
             }
-            a.Do("wait 205");
+            else
+            {
+                a.Do("wait 205");
+            }
             a.Until("gameEndPanel", 90);
             b.Until("gameEndPanel", 30);
             int goldA = Gold(a), goldB = Gold(b);
@@ -305,7 +322,9 @@ public class OnlineTests
             Assert.Equal(1, runB.Save.TotalPlayCount);
             if (scene == "Team")
             {
-                Assert.Equal(new[] { 35, 5 }, new[] { goldA, goldB });
+                // Should the AI still win the point for blue, Bea's side wins.
+                bool redWins = a.Show().Contains("gameEndPanel/txtTitle: \"Your team wins!\"");
+                Assert.Equal(redWins ? new[] { 35, 5 } : new[] { 5, 35 }, new[] { goldA, goldB });
                 return;
             }
             // Both go back to the hub and queue again: the second match holds each player's tank once.

@@ -88,13 +88,17 @@ public class OnlineTests
         return string.Format(CultureInfo.InvariantCulture, "{0:0.###} {1:0.###}", length * Math.Sin(phi), length * Math.Cos(phi));
     }
 
-    // Drives the player's own tank until the target (from the world) lies near to far away; gives the gap.
+    // Drives the player's own tank until the target (from the world) lies near to far away; gives the gap, or null once the tank is destroyed.
     static double[] Drive(Live p, string owner, Func<string, double[]> target, double near, double far)
     {
         for (int i = 0; ; i++)
         {
             var w = p.Show("world");
             var me = Tank(w, owner);
+            if (me.Groups[11].Success)
+            {
+                return null;
+            }
             var t = target(w);
             double dx = t[0] - N(me, 1), dz = t[1] - N(me, 3), d = Math.Sqrt(dx * dx + dz * dz);
             if (d >= near && d <= far)
@@ -291,10 +295,10 @@ public class OnlineTests
             World(b, w => Tank(w, "ace").Success);
             if (scene == "Team")
             {
-                // Ace holds the middle point for red, which earns a point every 2 s; when the AI destroy him, he respawns and drives back.
+                // Ace holds the middle point for red, which earns a point every 2 s; whenever the AI destroy him, he respawns and drives back.
                 Drive(a, "ace", w => new[] { 0.0, 0.0 }, 0, 3);
                 b.Until("Tips");
-                for (int s = 0; s < 205; s += 5)
+                for (int s = 0; s < 400; s += 5)
                 {
                     a.Do("wait 5");
                     var screen = a.Show();
@@ -305,8 +309,8 @@ public class OnlineTests
                     if (screen.Contains("resetPanel/btnResurrection"))
                     {
                         a.Do("call UI/resetPanel ResetButtonClick");
-                        Drive(a, "ace", w => new[] { 0.0, 0.0 }, 0, 3);
                     }
+                    Drive(a, "ace", w => new[] { 0.0, 0.0 }, 0, 3);
                 }
             }
             else

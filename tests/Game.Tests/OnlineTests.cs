@@ -88,14 +88,14 @@ public class OnlineTests
         return string.Format(CultureInfo.InvariantCulture, "{0:0.###} {1:0.###}", length * Math.Sin(phi), length * Math.Cos(phi));
     }
 
-    // Drives the player's own tank until the target (from the world) lies near to far away; gives the gap, or null once the tank is destroyed.
+    // Drives the player's own tank until the target (from the world) lies near to far away; gives the gap, or null once the tank is destroyed or the match is over.
     static double[] Drive(Live p, string owner, Func<string, double[]> target, double near, double far)
     {
         for (int i = 0; ; i++)
         {
             var w = p.Show("world");
             var me = Tank(w, owner);
-            if (me.Groups[11].Success)
+            if (me.Groups[11].Success || !w.Contains("\nroom "))
             {
                 return null;
             }
